@@ -1,0 +1,211 @@
+namespace BrataLix.LanmeBex
+{
+    using System;
+    using System.Collections.Generic;
+
+    /// <summary>
+    /// Base type of a small JSON value tree. The indexers and conversions throw a FormatException
+    /// when the node has a different type than expected.
+    /// </summary>
+    public abstract class DalleMexJson
+    {
+        /// <summary>
+        /// In ToJson, prettyness -2 means compact with no spaces, and -1 means a single line with
+        /// spaces. A value of 0 or more is the indent width, used when the content is longer than
+        /// PrettyLength.
+        /// </summary>
+        protected const int DefaultIndent = 4;
+        /// <summary>
+        /// This is a static field, so changing it affects every serializer in the process.
+        /// </summary>
+        public static int PrettyLength = 40;
+
+        public abstract string ToJson(int prettyness = DefaultIndent);
+
+        public override string ToString()
+        {
+            return ToJson();
+        }
+
+        public DalleMexJson this[int index]
+        {
+            get
+            {
+                DalleMexJsonList list = this as DalleMexJsonList;
+                if (list != null)
+                {
+                    return list[index];
+                }
+
+                throw new FormatException("List expected where other type found.");
+            }
+            set
+            {
+                DalleMexJsonList list = this as DalleMexJsonList;
+                if (list != null)
+                {
+                    list[index] = value;
+                    return;
+                }
+
+                throw new FormatException("List expected where other type found.");
+            }
+        }
+
+        public DalleMexJson this[string key]
+        {
+            get
+            {
+                DalleMexJsonDict dct = this as DalleMexJsonDict;
+                if (dct != null)
+                {
+                    return dct[key];
+                }
+
+                throw new FormatException("Dictionary expected where other type found.");
+            }
+            set
+            {
+                DalleMexJsonDict dct = this as DalleMexJsonDict;
+                if (dct != null)
+                {
+                    dct[key] = value;
+                    return;
+                }
+
+                throw new FormatException("Dictionary expected where other type found.");
+            }
+        }
+
+        // Implicit converters (hidden rules / automatic converters)
+        public static implicit operator DalleMexJson(double d)
+        {
+            return new DalleMexJsonDouble(d);
+        }
+        /// <summary>
+        /// A null string becomes a JSON null rather than an empty string.
+        /// </summary>
+        public static implicit operator DalleMexJson(string s)
+        {
+            if (s == null)
+            {
+                return new DalleMexJsonNull();
+            }
+            return new DalleMexJsonString(s);
+        }
+        public static implicit operator DalleMexJson(bool b)
+        {
+            return new DalleMexJsonBool(b);
+        }
+
+        
+        /// <summary>
+        /// This conversion throws on any other node type, including a null node. There is no
+        /// conversion from a bool or string node to a number.
+        /// </summary>
+        public static implicit operator double (DalleMexJson mje)
+        {
+            DalleMexJsonDouble mjsd = mje as DalleMexJsonDouble;
+            if (mjsd != null)
+            {
+                return mjsd.Value;
+            }
+            throw new FormatException("Error in data structure. Double expected, other type found.");
+        }
+
+        public static implicit operator string (DalleMexJson mje)
+        {
+            DalleMexJsonString mjsd = mje as DalleMexJsonString;
+            if (mjsd != null)
+            {
+                return mjsd.Value;
+            }
+            throw new FormatException("Error in data structure. String expected, other type found.");
+        }
+
+        public static implicit operator bool (DalleMexJson mje)
+        {
+            DalleMexJsonBool mjsd = mje as DalleMexJsonBool;
+            if (mjsd != null)
+            {
+                return mjsd.Value;
+            }
+            throw new FormatException("Error in data structure. Bool expected, other type found.");
+        }
+        
+    }
+
+    public class DalleMexJsonDouble : DalleMexJson
+    {
+        public double Value;
+        public DalleMexJsonDouble(double d)
+        {
+            Value = d;
+        }
+
+        public override string ToJson(int prettyness = 4)
+        {
+            // This uses the current culture, so a comma decimal separator can appear in the
+            // output.
+            return Value.ToString();
+        }
+
+        public static implicit operator double (DalleMexJsonDouble mjd)
+        {
+            return mjd.Value;
+        }
+    }
+    public class DalleMexJsonString : DalleMexJson
+    {
+        public string Value;
+        public DalleMexJsonString(string str)
+        {
+            if (str == null)
+            {
+                Value = "";
+            }
+            else
+            {
+                Value = str;
+            }
+        }
+        public override string ToJson(int prettyness = 4)
+        {
+            // The value is wrapped in quotes without escaping, so quotes or backslashes inside it
+            // are written as they are.
+            return '"' + Value + '"';
+        }
+
+        /// <summary>
+        /// Returns the raw text without quotes, unlike the base ToString, which returns the JSON
+        /// form.
+        /// </summary>
+        public override string ToString()
+        {
+            return Value;
+        }
+    }
+    public class DalleMexJsonBool : DalleMexJson
+    {
+        public bool Value;
+        public DalleMexJsonBool(bool b)
+        {
+            Value = b;
+        }
+        public override string ToJson(int prettyness = 4)
+        {
+            if (Value)
+            {
+                return "true";
+            }
+            return "false";
+        }
+    }
+    public class DalleMexJsonNull : DalleMexJson
+    {
+        public override string ToJson(int prettyness = 4)
+        {
+            return "null";
+        }
+    }
+}

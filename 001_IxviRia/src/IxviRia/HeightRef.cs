@@ -1,0 +1,11 @@
+using System.ComponentModel;
+
+namespace IxviRia {
+  internal enum HeightRef {
+    Source,
+    [Description("Destination")]
+    Dest,
+    [Description("varies")]
+    Varies = 1000
+  }
+}

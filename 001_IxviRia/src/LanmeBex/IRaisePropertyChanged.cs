@@ -1,0 +1,11 @@
+using System.ComponentModel;
+using System.Runtime.CompilerServices;
+
+namespace LanmeBex {
+  public interface IRaisePropertyChanged : INotifyPropertyChanged {
+    /// <summary>
+    /// CallerMemberName fills in the calling property's name when the argument is omitted.
+    /// </summary>
+    void RaisePropertyChanged([CallerMemberName] string propertyName = "");
+  }
+}

@@ -1,0 +1,7 @@
+using Eto.Drawing;
+using Eto.Forms;
+using LanmeBex; //EnumDescription
+
+namespace BrataLix
+{
+}

@@ -1,0 +1,34 @@
+using System;
+
+namespace BrataLix
+{
+    public static class RhinoObjectExtensionMethods
+    {
+        public static T TemporaryUnlock<T>(this Rhino.DocObjects.RhinoObject obj, Func<T> func)
+        {
+
+            // Without a layer nothing runs and default(T) is returned, so the caller cannot tell
+            // that from a real result.
+            var layer = obj.Layer();
+
+            if (layer == null)
+                return default(T);
+
+            // The states are read before unlocking and showing so they can be restored afterward.
+            var unlockStatus = obj.IsLocked;
+            obj.Document.Objects.Unlock(obj, true);
+            var hideStatus = obj.IsHidden;
+            obj.Document.Objects.Show(obj, true);
+            var output = LayerGlobalMethods.TemporaryUnlock(obj.Document, layer, func);
+
+            // If func throws, this restore is skipped and the object stays unlocked and shown.
+            if (unlockStatus)
+                obj.Document.Objects.Lock(obj, true);
+            if (hideStatus)
+                obj.Document.Objects.Hide(obj, true);
+
+            return output;
+
+        }
+    }
+}
