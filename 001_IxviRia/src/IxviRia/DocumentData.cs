@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using Rhino;
 using Rhino.Collections;
 using Rhino.Geometry;
+using BrataLix;
 
 namespace IxviRia
 {

@@ -9,13 +9,13 @@ using System.Linq;
 
 namespace IxviRia
 {
-    class Helpers
+    static class Helpers
     {
         /// <summary>
         /// Moves an object to a "&lt;base layer&gt; - unlinked" layer beside the base layer,
         /// creating it if needed.
         /// </summary>
-        internal static void MoveToUnlinkedLayer(ObjId id, Layer? baseLayer = null)
+        internal static void MoveToUnlinkedLayer(this ObjId id, Layer? baseLayer = null)
         {
             RhinoObject? rhObj = id.Object();
             if (rhObj == null)

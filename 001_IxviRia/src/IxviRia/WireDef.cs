@@ -193,7 +193,7 @@ namespace IxviRia
 
     internal NurbsCurve GetWireCrvGeometry(out Point3d[] footPoints, out Vector3d[] footDirs)
     {
-      footPoints = footDirs = null;
+      footPoints = null; footDirs = null;
       if (!(Id.Object() is CurveObject curveOb) || !curveOb.CurveGeometry.TryGetPolyline(out Polyline polyline))
         return null;
 
@@ -385,7 +385,7 @@ namespace IxviRia
       Brep polysrf;
       switch (LayoutPars.CrossSection)
       {
-        case CrossSection.Round:
+        case CrossSection.Circular:
           var pipe = Brep.CreatePipe(curve, Dia / 2, false, PipeCapMode.Flat, false, Doc.ModelAbsoluteTolerance, Doc.ModelAngleToleranceRadians);
           if (pipe == null || pipe.Length != 1) return null;
           polysrf = pipe[0];
@@ -428,7 +428,7 @@ namespace IxviRia
                 double radius;
                 switch (LayoutPars.DiaDef)
                 {
-                  case DiaDef.Area:
+                  case DiaDef.EqualArea:
                     // The radius is chosen so the polygon's area, n·r²·sin(π/n)·cos(π/n), equals
                     // the circle's area π·Dia²/4. For example, 4 sides and Dia 1 give r ≈ 0.627.
                     radius = (double)Math.Sqrt(Dia * Dia / 4 * Math.PI / 

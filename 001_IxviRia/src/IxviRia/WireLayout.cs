@@ -13,7 +13,6 @@ using Eto.Forms;
 
 using Rhino.Collections;
 
-using static LanmeBex.StandardExtensions;
 using static BrataLix.ArchivableExtensions;
 
 using IxviRia.Views;

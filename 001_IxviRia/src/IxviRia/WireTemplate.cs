@@ -6,7 +6,6 @@ using System;
 using BrataLix;
 using Rhino.Collections;
 
-using static LanmeBex.StandardExtensions;
 using static BrataLix.ArchivableExtensions;
 
 

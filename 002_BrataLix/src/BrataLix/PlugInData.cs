@@ -94,7 +94,7 @@ namespace BrataLix
         /// <param name="objId">Rhino id.</param>
         /// <param name="doc">Rhino document.</param>
         /// <returns>PlugIn instance.</returns>
-        public static T Load<T>(ObjId objId, RhinoDoc doc = null)
+        public static T Load<T>(this ObjId objId, RhinoDoc doc = null)
             where T : class, IPlugInData, new()
         {
             if (objId == null)
@@ -216,7 +216,7 @@ namespace BrataLix
         /// Drops the cached instance first, so a later Load reads from storage. Returns the removed
         /// archive, or null if nothing was stored or a step failed.
         /// </summary>
-        public static ArchivableDictionary DeleteData<T>(ObjId id, RhinoDoc doc = null)
+        public static ArchivableDictionary DeleteData<T>(this ObjId id, RhinoDoc doc = null)
             where T : IPlugInData
         {
             var key_name = typeof(T).Name;

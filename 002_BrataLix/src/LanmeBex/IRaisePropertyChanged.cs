@@ -1,12 +1,14 @@
-using System.Drawing.Drawing2D;
+using Rhino.Geometry;
+using System.ComponentModel;
+using System.Runtime.CompilerServices;
 
 namespace LanmeBex
 {
-    public interface IRaisePropertyChanged
-    {
-        /// <summary>
-        /// Implemented by types that use the SetAndNotify extension to raise their change event.
-        /// </summary>
-        void RaisePropertyChanged(string propertyName);
-    }  
+	public interface IRaisePropertyChanged : INotifyPropertyChanged
+	{
+		/// <summary>
+		/// CallerMemberName fills in the calling property's name when the argument is left out.
+		/// </summary>
+		void RaisePropertyChanged([CallerMemberName] string propertyName = "");
+	}
 }

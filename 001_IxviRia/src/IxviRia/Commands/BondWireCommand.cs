@@ -54,7 +54,7 @@ namespace IxviRia.Commands
 
             // Select the new wire so its name and other properties are showing in the
             // properties pane.
-            doc.Objects.Select(wireDef.Id);
+            doc.Objects.Select((System.Guid)wireDef.Id);
 
             return Result.Success;
         }

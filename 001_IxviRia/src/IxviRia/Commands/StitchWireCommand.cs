@@ -67,7 +67,7 @@ namespace IxviRia.Commands
                 return Result.Failure;
 
             // Select new wire
-            doc.Objects.Select(wire.Id);
+            doc.Objects.Select((Guid)wire.Id);
 
             return Result.Success;
         }

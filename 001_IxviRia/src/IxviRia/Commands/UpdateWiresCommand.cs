@@ -49,7 +49,7 @@ namespace IxviRia.Commands
         private Result MainAction(RhinoDoc doc)
         {
             // Every wire is rebuilt before the dialog is created.
-            WireDef.UpdateAllWires(doc, updateUI: true);
+            WireDef.UpdateAllWires(doc, updateHidden: true);
 
             // The dialog is built but ShowModal is never called on it here.
             new Views.UpdateWiresDialog(doc);

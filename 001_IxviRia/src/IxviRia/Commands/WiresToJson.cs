@@ -65,7 +65,7 @@ namespace IxviRia.Commands {
             layoutParamsDict["CrossSection"] = layout.LayoutPars.CrossSection.ToString();
             layoutParamsDict["NumSides"] = layout.LayoutPars.NumSides;
             layoutParamsDict["DiaDef"] = layout.LayoutPars.DiaDef.ToString();
-            layoutParamsDict["Width"] = layout.LayoutPars.Dia;
+            layoutParamsDict["Width"] = layout.LayoutPars.Width;
             layerDict.Add("LayoutParameters", layoutParamsDict);
 
             layoutDict.Add(layer.FullPath, layerDict);

@@ -8,6 +8,40 @@ namespace IxviRia.Views
     {
         TextBox LicenseKeyTextBox { get; set; }
 
+        internal ActivateDeviceDialog()
+        {
+            Padding = ViewDefaults.DialogPadding;
+            Resizable = false;
+            WindowStyle = WindowStyle.Default;
+            Title = "Activate Device with License Key";
+
+            LicenseKeyTextBox = new TextBox() { Width = 300 };
+
+            DefaultButton = new Button() { Text = "Activate" };
+            DefaultButton.Click += OnActivateButton;
+
+            AbortButton = new Button() { Text = "Cancel" };
+            AbortButton.Click += OnAbortButton;
+
+            Content = new TableLayout()
+            {
+                Spacing = ViewDefaults.SectionSpacing,
+                Rows =
+                {
+                    new Label() { Text = "Enter your license key to activate this device for IxviRia:" },
+                    LicenseKeyTextBox,
+                    new TableLayout()
+                    {
+                        Spacing = ViewDefaults.Spacing,
+                        Rows =
+                        {
+                            new TableRow(null, new TableCell(DefaultButton, true), new TableCell(AbortButton, true))
+                        }
+                    }
+                }
+            };
+        }
+
         void OnActivateButton(object sender, EventArgs e)
         {
             // Clearing the cached validity, the licence and the last-updated time before reading

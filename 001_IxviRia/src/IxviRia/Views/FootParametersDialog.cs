@@ -176,5 +176,27 @@ namespace IxviRia.Views {
 				RotRefDropDown.Enabled = value;
 			}
 		}
+
+		/// <summary>Constructor of a row: a label, then the foot's rotation, rotation reference and support point parameters, in HeaderRow's column order.</summary>
+		internal FootRow(string label, FootType footType, bool enabled = true) {
+			RotComboBox = new ValidationComboBox<double>() { TryParse = new ParseAndValidateNumber<double>().TryParse, Width = 50, DataStore = new List<string>() { "varies" }, ToolTip = "Rotation of the foot in degrees about the up direction." };
+			RotRefDropDown = new DescribedEnumDropDown<RotRef>(RotRefs(footType)) { Width = 110, ToolTip = "Reference direction that the rotation turns from." };
+			SPParsComboBox = new ValidationComboBox<double[]>() { TryParse = Foot.SPParsParse, Width = 130, DataStore = new List<string>() { "varies" }, ToolTip = "Parameters for support points, separated by spaces and strictly increasing." };
+			Enabled = enabled;
+
+			Cells.Add(new Label { Text = label });
+			Cells.Add(RotComboBox);
+			Cells.Add(RotRefDropDown);
+			Cells.Add(SPParsComboBox);
+		}
+
+		/// <summary>The rotation references that a foot of this type can use, each with Varies, which the dialogs select for mixed values.</summary>
+		static RotRef[] RotRefs(FootType footType) {
+			switch (footType) {
+				case FootType.Source: return new[] { RotRef.Forward, RotRef.SnapToAxis, RotRef.Varies };
+				case FootType.Dest: return new[] { RotRef.Backward, RotRef.SnapToAxis, RotRef.Varies };
+				default: return new[] { RotRef.Forward, RotRef.Backward, RotRef.Bisector, RotRef.SnapToAxis, RotRef.Varies };
+			}
+		}
 	}
 }

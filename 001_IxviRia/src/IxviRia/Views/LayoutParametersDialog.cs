@@ -78,7 +78,7 @@ namespace IxviRia.Views {
 		/// unchanged.
 		/// </summary>
 		private void SetEnabledControls(CrossSection crossSection) {
-			if (crossSection == CrossSection.Round) {
+			if (crossSection == CrossSection.Circular) {
 				NumSidesTextBox.Enabled = false;
 				NumSidesLabel.Enabled = false;
 				DiaDefDropDown.Enabled = false;

@@ -312,15 +312,15 @@ namespace IxviRia.Views
     /// </summary>
     /// <param name="label">label at the beginning of the row, shows a descriptive text to the loop paramter or its index</param>
     /// <param name="enabled">whether the trow is enabled or not</param>
-    internal LoopRow(string label, bool enabled)
+    internal LoopRow(string label, bool enabled = true)
     {
       // Starts with the single entry "varies". The constructor of the dialog replaces the data
       // store with the collected values.
-      HeightComboBox = new ValidationComboBox<double>() { Enabled = enabled, Width = 50, DataStore = new List<string>() { "varies" }, ToolTip = "Height of wire's hump above wire's base. Multiple different heights separated by spaces." };
+      HeightComboBox = new ValidationComboBox<double>() { TryParse = new ParseAndValidateNumber<double>().TryParse, Enabled = enabled, Width = 50, DataStore = new List<string>() { "varies" }, ToolTip = "Height of wire's hump above wire's base. Multiple different heights separated by spaces." };
       HeightRefDropDown = new DescribedEnumDropDown<HeightRef>() { Enabled = enabled, Width = 110, ToolTip = "Height reference of loop. Reference of the wire's hump height (e.g. local up, east, west)." };
-      SPParsComboBox = new ValidationComboBox<double[]>() { Enabled = enabled, Width = 130, DataStore = new List<string>() { "varies" }, ToolTip = "Parameters for support points. One or two coeffients separated by spaces. One places two supports close to the hump, two coefficents place a leg somewhere between base and hump." };
-      ShiftAComboBox = new ValidationComboBox<double>() { Enabled = enabled, Width = 50, DataStore = new List<string>() { "varies" }, ToolTip = "Shifts hump to the side (exists only for arc shaped loops) (relative distance, 1: start, 0: middle)." };
-      ShiftBComboBox = new ValidationComboBox<double>() { Enabled = enabled, Width = 50, DataStore = new List<string>() { "varies" }, ToolTip = "Shifts hump to the side (exists only for arc shaped loops) (relative distance, 1: start, 0: middle)." };
+      SPParsComboBox = new ValidationComboBox<double[]>() { TryParse = Loop.SPParsParse, Enabled = enabled, Width = 130, DataStore = new List<string>() { "varies" }, ToolTip = "Parameters for support points. One or two coeffients separated by spaces. One places two supports close to the hump, two coefficents place a leg somewhere between base and hump." };
+      ShiftAComboBox = new ValidationComboBox<double>() { TryParse = new ParseAndValidateNumber<double>().TryParse, Enabled = enabled, Width = 50, DataStore = new List<string>() { "varies" }, ToolTip = "Shifts hump to the side (exists only for arc shaped loops) (relative distance, 1: start, 0: middle)." };
+      ShiftBComboBox = new ValidationComboBox<double>() { TryParse = new ParseAndValidateNumber<double>().TryParse, Enabled = enabled, Width = 50, DataStore = new List<string>() { "varies" }, ToolTip = "Shifts hump to the side (exists only for arc shaped loops) (relative distance, 1: start, 0: middle)." };
 
       // The cell order must match the HeaderRow captions: label, height, reference, support
       // points, shift A, shift B.

@@ -202,7 +202,7 @@ namespace IxviRia.Views
         UpdateNumActivatedDevices(PlugInSettings.License);
       }
       else
-        CustomMessageBox.ShowInfo("Cannot deactivate selected device.\nSee messages in Rhino console.", "Error", MessageBoxButtons.OK);
+        CustomMessageBox.ShowInfo("Cannot deactivate selected device.\nSee messages in Rhino console.", "Error");
     }
 
     private class ActivatedDevice

@@ -129,7 +129,7 @@ namespace IxviRia.Views
             FootRowSourceWedge.RotComboBox.DataStore = Rots[1];
             FootRowStitch.RotComboBox.DataStore = Rots[2];
             FootRowDest.RotComboBox.DataStore = Rots[3];
-            FootRowSourceBall.SPParsComboBox.DataStore = SPParsStr[(int)BondType.Ball];
+            FootRowSourceBall.SPParsComboBox.DataStore = SPParsStr[(int)BondType.BallBond];
             FootRowSourceWedge.SPParsComboBox.DataStore = SPParsStr[1];
             FootRowStitch.SPParsComboBox.DataStore = SPParsStr[2];
             FootRowDest.SPParsComboBox.DataStore = SPParsStr[3];
@@ -150,7 +150,7 @@ namespace IxviRia.Views
             var templateRow = new TableLayout(new TableRow[]
             {
                 new TableRow(new TableCell(new Label() { Text = "Template:" }),
-                    new TableCell(TemplateDropDown, expand: true),
+                    new TableCell(TemplateDropDown, true),
                     new TableCell(RenameButton),
                     new TableCell(NewButton),
                     new TableCell(DeleteButton) ),
@@ -179,9 +179,9 @@ namespace IxviRia.Views
             {
                 new TableRow(
                     null,
-                    new TableCell(FromWireButton, expand: true),
-                    new TableCell(ApplyToWiresButton, expand: true),
-                    new TableCell(AbortButton, expand: true)
+                    new TableCell(FromWireButton, true),
+                    new TableCell(ApplyToWiresButton, true),
+                    new TableCell(AbortButton, true)
                 )
             })
             { Spacing = ViewDefaults.Spacing };
@@ -465,7 +465,7 @@ namespace IxviRia.Views
             // how the constructor groups feet.
             if (CopyWireParsDialog.SourceCheckBox.Checked == true)
             {
-                if (wireDef.LayoutPars.BondType == BondType.Ball)
+                if (wireDef.LayoutPars.BondType == BondType.BallBond)
                     GetFootValues(wireDef.Feet[0], SelectedTemplate.SourceFootBall);
                 else
                     GetFootValues(wireDef.Feet[0], SelectedTemplate.SourceFootWedge);
@@ -518,7 +518,7 @@ namespace IxviRia.Views
                     {
                         if (CopyWireParsDialog.SourceCheckBox.Checked != true)
                             continue;
-                        if (wireDef.LayoutPars.BondType == BondType.Ball)
+                        if (wireDef.LayoutPars.BondType == BondType.BallBond)
                             templateFoot = SelectedTemplate.SourceFootBall;
                         else
                             templateFoot = SelectedTemplate.SourceFootWedge;
