@@ -84,6 +84,9 @@ namespace IxviRia.Tests
     protected Rhino.Commands.Result Run(string command) =>
       (Rhino.Commands.Result)Host.Commands[command].GetType().GetMethod("MainAction", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(Host.Commands[command], new object[] { Doc });
 
+    protected static void AssertNear(Rhino.Geometry.Point3d expected, Rhino.Geometry.Point3d actual) =>
+      Assert.True((expected - actual).Length < 1e-9, $"expected {expected}, got {actual}");
+
     /// <summary>Answers the "Create New Layout?" box and the Layout Parameters dialog, then draws a wire through the points.</summary>
     internal WireDef DrawWire(string command, params string[] points)
     {
