@@ -80,9 +80,16 @@ namespace IxviRia.Tests
     protected static List<Control> Inputs(Dialog dialog) =>
       EtoStandIn.Controls(dialog).Where(c => (c is TextControl && !(c is Label) && !(c is Button)) || c is ListControl || c is CheckBox || c is RadioButtonList).ToList();
 
-    /// <summary>Runs the command's own MainAction, behind its licence check, as RunCommand would.</summary>
-    protected Rhino.Commands.Result Run(string command) =>
-      (Rhino.Commands.Result)Host.Commands[command].GetType().GetMethod("MainAction", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(Host.Commands[command], new object[] { Doc });
+    /// <summary>Runs the command's own MainAction, behind its licence check, with the plug-in's listening off as RunCommand has it.</summary>
+    protected Rhino.Commands.Result Run(string command)
+    {
+      EventHandling.ListenRhinoObjectChanges = false;
+      try
+      {
+        return (Rhino.Commands.Result)Host.Commands[command].GetType().GetMethod("MainAction", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(Host.Commands[command], new object[] { Doc });
+      }
+      finally { EventHandling.ListenRhinoObjectChanges = true; }
+    }
 
     protected static void AssertNear(Rhino.Geometry.Point3d expected, Rhino.Geometry.Point3d actual) =>
       Assert.True((expected - actual).Length < 1e-9, $"expected {expected}, got {actual}");
