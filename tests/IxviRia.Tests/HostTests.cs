@@ -8,15 +8,6 @@ namespace IxviRia.Tests
   public class HostTests : TestHost
   {
     [Fact]
-    public void IxviRiaTest_run_by_the_host_prints_its_json_and_succeeds()
-    {
-      Assert.True(Host.Execute("IxviRiaTest"));
-      string printed = Output.ToString();
-      Assert.Contains("{\"pi\":3.14,\"name\":\"Wolfgang Amadeus Mozart\",\"List\":[3.14,\"asdf\",null]}", printed);
-      Assert.Contains("IxviRiaTest: Success", printed);
-    }
-
-    [Fact]
     public void Program_loop_runs_typed_commands_and_a_licensed_command_fails_without_licence()
     {
       Console.SetIn(new StringReader("IxviRiaTest\nBondWire\nCancel\nExit\nIxviRiaTest\n"));

@@ -30,6 +30,9 @@ namespace IxviRia.Tests
     {
       Host.Start();
       Doc = StubHost.OpenDocument(Host.PlugIn, new BinaryArchiveWriter(), false);
+      // Work that an earlier test left queued by the plug-in's event handling is dropped at a command's end.
+      Console.SetOut(TextWriter.Null);
+      StubHost.RunHostCommand("", Doc, () => Rhino.Commands.Result.Nothing);
       Console.SetOut(Output);
       Console.SetIn(new StringReader(""));
       EtoStandIn.DialogHook = dialog =>

@@ -92,7 +92,6 @@ namespace IxviRia.Tests
     {
       var wire = DrawWire("StitchWire", "0,0,0", "5,0,0", "5,5,0");
       PlugInData.Save(Doc);
-      StubHost.RunHostCommand("Nothing", Doc, () => Result.Success);
       var curveObject = wire.WireCrvId.Object();
       Output.GetStringBuilder().Clear();
 
