@@ -21,18 +21,11 @@ namespace Rhino
     public static void Write(string message) => Console.Write(message);
     public static void WriteLine(string message) => Console.WriteLine(message);
     internal static void RaiseIdle() => Idle?.Invoke(null, EventArgs.Empty);
-    internal static void RaiseEscapeKeyPressed() => EscapeKeyPressed?.Invoke(null, EventArgs.Empty);
   }
 
-  public class DocumentEventArgs : EventArgs
+  public class DocumentOpenEventArgs : EventArgs
   {
-    internal DocumentEventArgs(RhinoDoc doc) { Document = doc; }
-    public RhinoDoc Document { get; }
-  }
-
-  public class DocumentOpenEventArgs : DocumentEventArgs
-  {
-    internal DocumentOpenEventArgs(RhinoDoc doc, bool merge, bool reference) : base(doc) { Merge = merge; Reference = reference; }
+    internal DocumentOpenEventArgs(bool merge, bool reference) { Merge = merge; Reference = reference; }
     public bool Merge { get; }
     public bool Reference { get; }
   }
@@ -40,7 +33,7 @@ namespace Rhino
   public class RhinoDoc
   {
     static readonly List<RhinoDoc> documents = new List<RhinoDoc>();
-    readonly Stack<(string Description, EventHandler<CustomUndoEventArgs> Handler)> undoEvents = new Stack<(string, EventHandler<CustomUndoEventArgs>)>();
+    readonly Stack<EventHandler<CustomUndoEventArgs>> undoEvents = new Stack<EventHandler<CustomUndoEventArgs>>();
 
     RhinoDoc()
     {
@@ -72,7 +65,7 @@ namespace Rhino
 
     public uint AddCustomUndoEvent(string description, EventHandler<CustomUndoEventArgs> handler)
     {
-      undoEvents.Push((description, handler));
+      undoEvents.Push(handler);
       return (uint)undoEvents.Count;
     }
 
@@ -80,9 +73,9 @@ namespace Rhino
     public bool Undo()
     {
       if (undoEvents.Count == 0) return false;
-      var (description, handler) = undoEvents.Pop();
+      var handler = undoEvents.Pop();
       UndoActive = true;
-      try { handler(this, new CustomUndoEventArgs(this, description)); }
+      try { handler(this, new CustomUndoEventArgs()); }
       finally { UndoActive = false; }
       return true;
     }
@@ -96,10 +89,10 @@ namespace Rhino
     public static event EventHandler<RhinoDeselectAllObjectsEventArgs> DeselectAllObjects;
     public static event EventHandler<RhinoTransformObjectsEventArgs> BeforeTransformObjects;
 
-    internal static void OnBeginOpenDocument(RhinoDoc doc, bool merge, bool reference) => BeginOpenDocument?.Invoke(null, new DocumentOpenEventArgs(doc, merge, reference));
+    internal static void OnBeginOpenDocument(bool merge, bool reference) => BeginOpenDocument?.Invoke(null, new DocumentOpenEventArgs(merge, reference));
     internal static void OnAdd(RhinoObject obj) => AddRhinoObject?.Invoke(null, new RhinoObjectEventArgs(obj));
     internal static void OnDelete(RhinoObject obj) => DeleteRhinoObject?.Invoke(null, new RhinoObjectEventArgs(obj));
-    internal static void OnReplace(RhinoObject oldObj, RhinoObject newObj) => ReplaceRhinoObject?.Invoke(null, new RhinoReplaceObjectEventArgs(oldObj, newObj));
+    internal static void OnReplace(Guid objectId) => ReplaceRhinoObject?.Invoke(null, new RhinoReplaceObjectEventArgs(objectId));
     internal static void OnModifyAttributes(RhinoObject obj, ObjectAttributes oldAttributes, ObjectAttributes newAttributes) =>
       ModifyObjectAttributes?.Invoke(null, new RhinoModifyObjectAttributesEventArgs(obj, oldAttributes, newAttributes));
     internal static void OnDeselectAll(RhinoDoc doc) => DeselectAllObjects?.Invoke(null, new RhinoDeselectAllObjectsEventArgs(doc));
@@ -245,11 +238,8 @@ namespace Rhino.DocObjects
 
   public class RhinoReplaceObjectEventArgs : EventArgs
   {
-    internal RhinoReplaceObjectEventArgs(RhinoObject oldObject, RhinoObject newObject) { OldRhinoObject = oldObject; NewRhinoObject = newObject; }
-    public RhinoObject OldRhinoObject { get; }
-    public RhinoObject NewRhinoObject { get; }
-    public Guid ObjectId => OldRhinoObject.Id;
-    public RhinoDoc Document => OldRhinoObject.Document;
+    internal RhinoReplaceObjectEventArgs(Guid objectId) { ObjectId = objectId; }
+    public Guid ObjectId { get; }
   }
 
   public class RhinoModifyObjectAttributesEventArgs : EventArgs
@@ -313,7 +303,6 @@ namespace Rhino.DocObjects.Tables
       return true;
     }
     public bool Delete(ObjRef objref, bool quiet, bool ignoreModes) => Delete(objref?.Object(), quiet, ignoreModes);
-    public bool Delete(Guid objectId, bool quiet) => Delete(FindId(objectId), quiet, false);
 
     /// <summary>
     /// The replace event comes while the old object is still in place; then the old object is
@@ -325,7 +314,7 @@ namespace Rhino.DocObjects.Tables
       if (old == null || geometry == null || old.IsLocked) return false;
       var replacement = RhinoObject.Create(doc, objectId, geometry, old.Attributes.Duplicate());
       replacement.GripsOn = old.GripsOn;
-      RhinoDoc.OnReplace(old, replacement);
+      RhinoDoc.OnReplace(objectId);
       Delete(old, true, true);
       objects.Add(replacement);
       RhinoDoc.OnAdd(replacement);
@@ -387,7 +376,6 @@ namespace Rhino.DocObjects.Tables
     internal LayerTable(RhinoDoc doc) { this.doc = doc; }
 
     public Layer this[int index] => layers[index];
-    public int Count => layers.Count;
     public int CurrentLayerIndex { get; set; }
     public Layer CurrentLayer => layers[CurrentLayerIndex];
 

@@ -147,9 +147,7 @@ namespace Rhino.Geometry
 
   public class Point : GeometryBase
   {
-    public Point(Point3d location) { Location = location; }
-    public Point3d Location { get; set; }
-    public override GeometryBase Duplicate() => new Point(Location);
+    public override GeometryBase Duplicate() => new Point();
   }
 
   public abstract class Curve : GeometryBase

@@ -60,24 +60,17 @@ namespace Rhino.Commands
   [AttributeUsage(AttributeTargets.Class)]
   public class CommandStyleAttribute : Attribute
   {
-    public CommandStyleAttribute(Style styles) { Styles = styles; }
-    public Style Styles { get; }
+    public CommandStyleAttribute(Style styles) { }
   }
 
   public class CommandEventArgs : EventArgs
   {
-    internal CommandEventArgs(string englishName, RhinoDoc doc, Result result) { CommandEnglishName = englishName; Document = doc; CommandResult = result; }
+    internal CommandEventArgs(string englishName, RhinoDoc doc) { CommandEnglishName = englishName; Document = doc; }
     public string CommandEnglishName { get; }
     public RhinoDoc Document { get; }
-    public Result CommandResult { get; }
   }
 
-  public class CustomUndoEventArgs : EventArgs
-  {
-    internal CustomUndoEventArgs(RhinoDoc doc, string description) { Document = doc; ActionDescription = description; }
-    public RhinoDoc Document { get; }
-    public string ActionDescription { get; }
-  }
+  public class CustomUndoEventArgs : EventArgs { }
 
   public abstract class Command
   {
@@ -90,9 +83,9 @@ namespace Rhino.Commands
     /// <summary>Runs a command as Rhino does, between the begin and end command events.</summary>
     internal static Result Run(string englishName, RhinoDoc doc, Func<Result> run)
     {
-      BeginCommand?.Invoke(null, new CommandEventArgs(englishName, doc, Result.Nothing));
+      BeginCommand?.Invoke(null, new CommandEventArgs(englishName, doc));
       Result result = run();
-      EndCommand?.Invoke(null, new CommandEventArgs(englishName, doc, result));
+      EndCommand?.Invoke(null, new CommandEventArgs(englishName, doc));
       return result;
     }
     internal Result Run(RhinoDoc doc, RunMode mode) => Run(EnglishName, doc, () => RunCommand(doc, mode));
@@ -111,7 +104,6 @@ namespace Rhino.FileIO
   {
     public bool NewMode { get; set; }
     public bool OpenMode { get; set; }
-    public bool ImportMode { get; set; }
   }
 
   /// <summary>An in-memory archive: the dictionaries written, in order.</summary>
@@ -160,7 +152,6 @@ namespace Rhino.Runtime
     public static Result RunHostCommand(string englishName, RhinoDoc doc, Func<Result> run) => Command.Run(englishName, doc, run);
 
     public static void RaiseIdle() => RhinoApp.RaiseIdle();
-    public static void RaiseEscapeKeyPressed() => RhinoApp.RaiseEscapeKeyPressed();
 
     /// <summary>Saves the plug-in's document data as Rhino does when it writes a file.</summary>
     public static BinaryArchiveWriter WriteDocument(PlugIn plugIn, RhinoDoc doc, FileWriteOptions options)
@@ -174,8 +165,8 @@ namespace Rhino.Runtime
     public static RhinoDoc OpenDocument(PlugIn plugIn, BinaryArchiveWriter written, bool merge)
     {
       RhinoDoc doc = merge ? RhinoDoc.ActiveDoc : RhinoDoc.Create(null);
-      RhinoDoc.OnBeginOpenDocument(doc, merge, false);
-      plugIn.CallRead(doc, new BinaryArchiveReader(written), new FileReadOptions { OpenMode = !merge, ImportMode = merge });
+      RhinoDoc.OnBeginOpenDocument(merge, false);
+      plugIn.CallRead(doc, new BinaryArchiveReader(written), new FileReadOptions { OpenMode = !merge });
       return doc;
     }
 

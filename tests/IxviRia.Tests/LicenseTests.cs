@@ -13,6 +13,7 @@ namespace IxviRia.Tests
 
     public LicenseTests()
     {
+      _ = PlugInSettings.DataVersion; // settings of an older data version are reset on the first read
       PlugInSettings.AcceptedLicense = License.licenseAgreementVersion;
       PlugInSettings.LicenseKey = "";
       PlugInSettings.License = null;
