@@ -61,39 +61,37 @@ namespace Rhino.UI
     public static bool Edit(Control control, string value)
     {
       if (!control.Enabled) return false;
+      string open = "OnGotFocus", close = "OnLostFocus";
+      Action change;
       switch (control)
       {
         case CheckBox checkBox:
-          Raise(control, "OnGotFocus");
-          checkBox.Checked = value.Trim().ToLowerInvariant() is "true" or "on" or "yes" or "x";
-          Raise(control, "OnLostFocus");
-          return true;
+          change = () => checkBox.Checked = value.Trim().ToLowerInvariant() is "true" or "on" or "yes" or "x";
+          break;
         case ComboBox comboBox:
-          Raise(control, "OnGotFocus");
-          comboBox.Text = value;
-          Raise(control, "OnLostFocus");
-          return true;
+          change = () => comboBox.Text = value;
+          break;
         case TextControl textControl:
-          Raise(control, "OnGotFocus");
-          textControl.Text = value;
-          Raise(control, "OnLostFocus");
-          return true;
+          change = () => textControl.Text = value;
+          break;
         case DropDown dropDown:
           int index = dropDown.DataStore?.Select(ItemText).ToList().IndexOf(value) ?? -1;
           if (index < 0) return false;
-          Raise(control, "OnDropDownOpening");
-          dropDown.SelectedIndex = index;
-          Raise(control, "OnDropDownClosed");
-          return true;
+          (open, close) = ("OnDropDownOpening", "OnDropDownClosed");
+          change = () => dropDown.SelectedIndex = index;
+          break;
         case RadioButtonList radios:
           int radio = radios.DataStore?.Select(ItemText).ToList().IndexOf(value) ?? -1;
           if (radio < 0) return false;
-          Raise(control, "OnGotFocus");
-          radios.SelectedIndex = radio;
-          Raise(control, "OnLostFocus");
-          return true;
+          change = () => radios.SelectedIndex = radio;
+          break;
+        default:
+          return false;
       }
-      return false;
+      Raise(control, open);
+      change();
+      Raise(control, close);
+      return true;
     }
 
     /// <summary>Calls the widget's protected On... method that raises the event of that name.</summary>
