@@ -131,10 +131,13 @@ namespace IxviRia.Tests
       var wire = DrawWire("BondWire", "0,0,0", "10,0,0");
       PlugInData.Save(Doc);
       Guid copy = Guid.Empty;
-      Unheard(() => copy = Doc.Objects.AddPolyline(new Polyline { new Point3d(0, 3, 0), new Point3d(10, 3, 0) }));
-      var attributes = copy == Guid.Empty ? null : Doc.Objects.FindId(copy).Attributes.Duplicate();
-      attributes.UserDictionary.Set("IxviRiaWireDef", wire.Id.Object().Attributes.UserDictionary.GetDictionary("IxviRiaWireDef"));
-      Doc.Objects.ModifyAttributes(Doc.Objects.FindId(copy), attributes, true);
+      Unheard(() =>
+      {
+        copy = Doc.Objects.AddPolyline(new Polyline { new Point3d(0, 3, 0), new Point3d(10, 3, 0) });
+        var attributes = Doc.Objects.FindId(copy).Attributes.Duplicate();
+        attributes.UserDictionary.Set("IxviRiaWireDef", wire.Id.Object().Attributes.UserDictionary.GetDictionary("IxviRiaWireDef"));
+        Doc.Objects.ModifyAttributes(Doc.Objects.FindId(copy), attributes, true);
+      });
       var copied = PlugInData.Load<WireDef>(copy);
       Assert.Null(copied.WireCrvId);
       Assert.Null(copied.WirePolysrfId);
