@@ -75,8 +75,7 @@ namespace RhinoHost
       return line;
     }
 
-    static List<Control> Inputs(Dialog dialog) =>
-      EtoStandIn.Controls(dialog).Where(c => (c is TextControl && !(c is Label) && !(c is Button)) || c is ListControl || c is CheckBox || c is RadioButtonList).ToList();
+    static string Choices(IEnumerable<object> items) => string.Join(" | ", items?.Select(EtoStandIn.ItemText) ?? new string[0]);
 
     static string Describe(Control input)
     {
@@ -84,9 +83,9 @@ namespace RhinoHost
       switch (input)
       {
         case CheckBox checkBox: return $"[{(checkBox.Checked == true ? "x" : " ")}] {checkBox.Text}{state}";
-        case ComboBox comboBox: return $"{comboBox.Text} (choices: {string.Join(" | ", comboBox.DataStore?.Select(EtoStandIn.ItemText) ?? new string[0])}){state}";
-        case DropDown dropDown: return $"{EtoStandIn.ItemText(dropDown.SelectedValue)} (choices: {string.Join(" | ", dropDown.DataStore?.Select(EtoStandIn.ItemText) ?? new string[0])}){state}";
-        case RadioButtonList radios: return $"{EtoStandIn.ItemText(radios.SelectedValue)} (choices: {string.Join(" | ", radios.DataStore?.Select(EtoStandIn.ItemText) ?? new string[0])}){state}";
+        case ComboBox comboBox: return $"{comboBox.Text} (choices: {Choices(comboBox.DataStore)}){state}";
+        case DropDown dropDown: return $"{EtoStandIn.ItemText(dropDown.SelectedValue)} (choices: {Choices(dropDown.DataStore)}){state}";
+        case RadioButtonList radios: return $"{EtoStandIn.ItemText(radios.SelectedValue)} (choices: {Choices(radios.DataStore)}){state}";
         case TextArea textArea: return $"\"{textArea.Text}\"{state}";
         case TextControl text: return $"{text.Text}{state}";
       }
@@ -96,7 +95,7 @@ namespace RhinoHost
     static void Print(Dialog dialog)
     {
       Console.WriteLine($"=== {dialog.Title} ===");
-      var inputs = Inputs(dialog);
+      var inputs = EtoStandIn.Inputs(dialog);
       foreach (var control in EtoStandIn.Controls(dialog))
       {
         if (control is Label label && label.Visible) Console.WriteLine("  " + label.Text.TrimEnd().Replace("\n", "\n  "));
@@ -115,7 +114,7 @@ namespace RhinoHost
         string line = ReadLine();
         if (line == null) return;
         int eq = line.IndexOf('=');
-        var inputs = Inputs(dialog);
+        var inputs = EtoStandIn.Inputs(dialog);
         if (eq > 0 && int.TryParse(line.Substring(0, eq), out int n) && n >= 1 && n <= inputs.Count)
         {
           if (!EtoStandIn.Edit(inputs[n - 1], line.Substring(eq + 1)))

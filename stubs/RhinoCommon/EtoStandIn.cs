@@ -38,6 +38,10 @@ namespace Rhino.UI
     /// <summary>Every control inside the container, in layout order.</summary>
     public static IEnumerable<Control> Controls(Eto.Forms.Container container) => container.Children;
 
+    /// <summary>The controls a user types into or chooses from, in layout order, as the host numbers them.</summary>
+    public static List<Control> Inputs(Eto.Forms.Container container) =>
+      Controls(container).Where(c => (c is TextControl && !(c is Label) && !(c is Button)) || c is ListControl || c is RadioButtonList).ToList();
+
     public static Button FindButton(Dialog dialog, string caption) =>
       Controls(dialog).OfType<Button>().FirstOrDefault(b => b.Text == caption && b.Visible)
       ?? new[] { dialog.DefaultButton, dialog.AbortButton }.FirstOrDefault(b => b?.Text == caption);

@@ -156,7 +156,7 @@ namespace IxviRia.Tests
       var wire = DrawWire("BondWire", "0,0,0", "10,0,0");
       PlugInData.Save(Doc);
       var page = StubHost.DocumentPropertiesPages(Host.PlugIn, Doc).Single();
-      var inputs = EtoStandIn.Controls((Container)page.PageControl).Where(c => c is DropDown || c is CheckBox).ToList();
+      var inputs = EtoStandIn.Inputs((Container)page.PageControl);
       Assert.Equal("+Z", ((DropDown)inputs[0]).SelectedValue);
       Assert.All(inputs.Skip(1), c => Assert.True(((CheckBox)c).Checked));
       EtoStandIn.Edit(inputs[0], "-Y");

@@ -80,8 +80,7 @@ namespace IxviRia.Tests
       if (caption != null) Click(caption)(dialog);
     };
 
-    protected static List<Control> Inputs(Dialog dialog) =>
-      EtoStandIn.Controls(dialog).Where(c => (c is TextControl && !(c is Label) && !(c is Button)) || c is ListControl || c is CheckBox || c is RadioButtonList).ToList();
+    protected static List<Control> Inputs(Dialog dialog) => EtoStandIn.Inputs(dialog);
 
     /// <summary>Runs the command's own MainAction, behind its licence check, with the plug-in's listening off as RunCommand has it.</summary>
     protected Rhino.Commands.Result Run(string command)
