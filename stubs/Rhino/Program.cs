@@ -102,10 +102,10 @@ namespace RhinoHost
         else if (inputs.Contains(control)) Console.WriteLine($"  {inputs.IndexOf(control) + 1}={Describe(control)}");
       }
       var buttons = EtoStandIn.Controls(dialog).OfType<Button>().Where(b => !string.IsNullOrEmpty(b.Text)).Select(b => b.Enabled ? $"[{b.Text}]" : $"[{b.Text} (disabled)]");
-      Console.WriteLine("  Buttons: " + string.Join(" ", buttons));
+      Console.WriteLine("  Buttons: " + string.Join(" ", buttons.Append("[x] (close box)")));
     }
 
-    /// <summary>Shows the dialog and reads "N=value" edits and button captions until it closes or input ends.</summary>
+    /// <summary>Shows the dialog and reads "N=value" edits, button captions and "x" for the close box until it closes or input ends.</summary>
     public static void ShowDialog(Dialog dialog)
     {
       Print(dialog);
@@ -122,6 +122,8 @@ namespace RhinoHost
           else if (!string.IsNullOrEmpty(inputs[n - 1].ToolTip) && inputs[n - 1] is TextControl text && text.TextColor == Eto.Drawing.Colors.Red)
             Console.WriteLine($"  {n}: {inputs[n - 1].ToolTip}");
         }
+        else if (line.Trim() == "x")
+          dialog.Close();
         else if (!EtoStandIn.Click(dialog, line.Trim()))
           Console.WriteLine($"  No enabled button or input: {line}");
         if (EtoStandIn.IsOpen(dialog)) Print(dialog);
@@ -144,7 +146,7 @@ namespace RhinoHost
 
     public static DialogResult ShowFileDialog(FileDialog dialog)
     {
-      Console.WriteLine($"=== {dialog.Title ?? "Open"} ===\n  File path:");
+      Console.WriteLine($"=== {(string.IsNullOrEmpty(dialog.Title) ? "Open" : dialog.Title)} ===\n  File path:");
       string line = ReadLine();
       if (string.IsNullOrWhiteSpace(line)) return DialogResult.Cancel;
       dialog.FileName = line.Trim();

@@ -159,6 +159,7 @@ namespace Rhino.UI
         if (values.TryGetValue(name.Substring(4), out var value)) return value;
         if (name == "get_Enabled" || name == "get_Visible") return true;
         if (name == "get_SelectedIndex") return -1;
+        if (method.ReturnType == typeof(string)) return ""; // a native toolkit gives "" for an unset text
         return Default(method.ReturnType);
       }
       switch (name)

@@ -49,11 +49,11 @@ namespace IxviRia.Tests
     public void A_typed_licence_key_is_stored_and_its_activation_refused()
     {
       Answer(Click("Enter license key"),
-        Edit("Activate", (1, " ABC-123 ")),
+        dialog => { Click("Activate")(dialog); Edit("Activate", (1, " ABC-123 "))(dialog); },
         Texts(text => Assert.Equal("Activation failed.", text)),
-        Click("Cancel"));
+        Texts(text => Assert.Equal("Activation failed.", text)));
       Assert.False(License.CheckLicense(false));
-      Assert.Equal(new[] { "License Needed", "Activate Device with License Key", "Error" }, Shown);
+      Assert.Equal(new[] { "License Needed", "Activate Device with License Key", "Error", "Error" }, Shown);
       Assert.Equal("ABC-123", PlugInSettings.LicenseKey);
       Assert.Contains(Refusal, Output.ToString());
     }
