@@ -116,7 +116,6 @@ namespace Rhino.UI
     class Platform : Eto.Platform
     {
       public override string ID => "RhinoStandIn";
-      public override bool IsDesktop => true;
     }
   }
 
