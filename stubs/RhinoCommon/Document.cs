@@ -34,6 +34,7 @@ namespace Rhino
   {
     static readonly List<RhinoDoc> documents = new List<RhinoDoc>();
     readonly Stack<EventHandler<CustomUndoEventArgs>> undoEvents = new Stack<EventHandler<CustomUndoEventArgs>>();
+    readonly Stack<EventHandler<CustomUndoEventArgs>> redoEvents = new Stack<EventHandler<CustomUndoEventArgs>>();
 
     RhinoDoc()
     {
@@ -61,22 +62,29 @@ namespace Rhino
     public double ModelAbsoluteTolerance => 0.001;
     public double ModelAngleToleranceRadians => Math.PI / 180;
     public bool UndoActive { get; private set; }
-    public bool RedoActive => false;
+    public bool RedoActive { get; private set; }
 
+    /// <summary>An event recorded while an undo runs is the one that redoes it, as in Rhino.</summary>
     public uint AddCustomUndoEvent(string description, EventHandler<CustomUndoEventArgs> handler)
     {
-      undoEvents.Push(handler);
-      return (uint)undoEvents.Count;
+      var events = UndoActive ? redoEvents : undoEvents;
+      events.Push(handler);
+      return (uint)events.Count;
     }
 
     /// <summary>Undoes the last custom undo event recorded.</summary>
-    public bool Undo()
+    public bool Undo() => Replay(undoEvents, active => UndoActive = active);
+
+    /// <summary>Redoes the last custom event recorded by an undo.</summary>
+    public bool Redo() => Replay(redoEvents, active => RedoActive = active);
+
+    bool Replay(Stack<EventHandler<CustomUndoEventArgs>> events, Action<bool> setActive)
     {
-      if (undoEvents.Count == 0) return false;
-      var handler = undoEvents.Pop();
-      UndoActive = true;
+      if (events.Count == 0) return false;
+      var handler = events.Pop();
+      setActive(true);
       try { handler(this, new CustomUndoEventArgs()); }
-      finally { UndoActive = false; }
+      finally { setActive(false); }
       return true;
     }
 

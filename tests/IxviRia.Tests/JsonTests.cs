@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using System.Text.Json;
 using BrataLix;
@@ -54,7 +55,10 @@ namespace IxviRia.Tests
     [Fact]
     public void IxviRiaTest_prints_compact_single_line_and_indented_json()
     {
-      Host.Execute("IxviRiaTest");
+      var culture = CultureInfo.CurrentCulture;
+      CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+      try { Host.Execute("IxviRiaTest"); }
+      finally { CultureInfo.CurrentCulture = culture; }
       Assert.Equal(string.Join("\n",
         "{\"pi\":3.14,\"name\":\"Wolfgang Amadeus Mozart\",\"List\":[3.14,\"asdf\",null]}",
         "{\"pi\": 3.14, \"name\": \"Wolfgang Amadeus Mozart\", \"List\": [3.14, \"asdf\", null]}",
@@ -78,6 +82,8 @@ namespace IxviRia.Tests
       Assert.Equal("{\n  \"inner\": [\n    \"a long string that\",\n    \"does not fit one line\"]}", nested.ToJson(2));
       var shortDict = new DalleMexJsonDict { { "k", 1.5 } };
       Assert.Equal("{\"k\": 1.5}", shortDict.ToJson(4));
+      var quoted = new DalleMexJsonDict { { "say \"hi\"", "C:\\wires\n\t" } }.ToJson(-2);
+      Assert.Equal("C:\\wires\n\t", JsonDocument.Parse(quoted).RootElement.GetProperty("say \"hi\"").GetString());
 
       Assert.Throws<FormatException>(() => (double)(DalleMexJson)"text");
       Assert.Throws<FormatException>(() => ((DalleMexJson)1.0)["key"]);

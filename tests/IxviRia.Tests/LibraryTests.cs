@@ -149,8 +149,10 @@ namespace IxviRia.Tests
       var state = new List<string>();
       new UndoRedo(Doc, () => state.Add("undo"), () => state.Add("redo"));
       Assert.True(Doc.Undo());
+      Assert.True(Doc.Redo());
+      Assert.False(Doc.Redo());
       Assert.True(Doc.Undo());
-      Assert.True(Doc.Undo());
+      Assert.False(Doc.Undo());
       Assert.Equal(new[] { "undo", "redo", "undo" }, state);
     }
 
@@ -188,6 +190,11 @@ namespace IxviRia.Tests
       layout.LayoutPars.Dia = 0.5;
       Assert.Equal(new[] { "Dia" }, names);
       Assert.True(layout.IsChanged);
+      LayoutParameters seen = null;
+      layout.PropertyChanged += (s, e) => seen = layout.LayoutPars;
+      var pars = new LayoutParameters();
+      layout.LayoutPars = pars;
+      Assert.Same(pars, seen);
 
       var note = new Note();
       note.Text = "a";
@@ -208,12 +215,13 @@ namespace IxviRia.Tests
       EtoStandIn.Edit(box, "4");
       EtoStandIn.Edit(box, "4");
       Assert.Equal((Colors.Black, "Height"), (box.TextColor, box.ToolTip));
-      Assert.Equal(new[] { 0.0, 4.0 }, values);
+      Assert.Equal(new[] { 4.0 }, values);
 
       var texts = new List<string>();
       var text = new ValidationTextBox<int> { TryParse = new ParseAndValidateNumber<int>().TryParse, TextSetter = texts.Add };
       EtoStandIn.Edit(text, "2");
       EtoStandIn.Edit(text, "2");
+      EtoStandIn.Edit(text, "two");
       Assert.Equal(new[] { "2" }, texts);
     }
 

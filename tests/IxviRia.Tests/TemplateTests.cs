@@ -66,9 +66,10 @@ namespace IxviRia.Tests
     [Fact]
     public void Renaming_the_template_for_new_wires_keeps_it_the_template_for_new_wires()
     {
-      Answer(dialog => { Click("Rename")(dialog); Click("Close")(dialog); }, EnterName("Silver"));
+      Answer(dialog => { Click("Rename")(dialog); Click("Rename")(dialog); Click("Close")(dialog); }, Click("OK"), EnterName("Silver"));
       Assert.Equal(Result.Success, Run("WireTemplates"));
       Assert.Equal("Silver", DocData.TemplateForNewWires);
+      Assert.Equal(new[] { "Factory Defaults", "IxviRia 1.0", "Silver" }, DocData.WireTemplates.Keys);
     }
 
     [Fact]
@@ -77,12 +78,13 @@ namespace IxviRia.Tests
       Answer(dialog =>
       {
         Click("New")(dialog);
-        Edit(null, (9, "12"), (2, "true"))(dialog);
+        Edit(null, (9, "12"), (2, "true"), (14, "high"))(dialog);
         Click("Close")(dialog);
       }, Click("OK"));
       Assert.Equal(Result.Success, Run("WireTemplates"));
       Assert.Equal("Template 2", DocData.TemplateForNewWires);
       Assert.Equal(12, DocData.WireTemplates["Template 2"].StitchFoot.Rot);
+      Assert.Equal(3, DocData.WireTemplates["Template 2"].Loop.Height);
       Assert.Equal(0, DocData.WireTemplates["Template 1"].StitchFoot.Rot);
 
       var wire = DrawWire("StitchWire", "0,0,0", "5,0,0", "10,5,0");

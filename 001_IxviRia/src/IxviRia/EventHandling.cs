@@ -40,7 +40,9 @@ namespace IxviRia
             if (e.CommandEnglishName == "Open")
             {
                 ListenRhinoObjectChanges = false;
-                // Wire points are turned back on once the opened file has settled.
+                // Wire points are turned back on once the opened file has settled. Removing first
+                // keeps a single subscription while the setting is off.
+                RhinoApp.Idle -= OnIdle;
                 RhinoApp.Idle += OnIdle;
             }
         }
@@ -105,6 +107,7 @@ namespace IxviRia
         static void OnEscapeKeyPressed(object? sender, EventArgs e)
         {
             // Escape can turn off point display, so points are restored on the next idle.
+            RhinoApp.Idle -= OnIdle;
             RhinoApp.Idle += OnIdle;
         }
         static void OnDeselectAllObjects(object? sender, RhinoDeselectAllObjectsEventArgs e)

@@ -14,7 +14,7 @@ namespace IxviRia
         /// </summary>
         internal static bool SPParsParse(string input, out double[]? spPars, out string errorMessage)
         {
-            string[] numStrs = input.Split(' ');
+            string[] numStrs = (input ?? "").Split(' ');
             List<double> spParsL = new List<double>();
             for (int i = 0; i < numStrs.Length ; i++)
             {

@@ -280,10 +280,11 @@ namespace IxviRia
           penetrationVector = localFootDirs[footIndex] * LayoutPars.Dia / 10;
 
         Point3d FootSupportPt = polyline[footIndex] + penetrationVector * spPar;
-        // The ball foot at the source stays on its point. Every other foot is lowered by Dia *
-        // (0.5 - Penetration). For example, Dia 1 and Penetration 0.2 lower it by 0.3.
+        // The ball foot at the source stays on its point. Every other foot is raised by Dia *
+        // (0.5 - Penetration), so Penetration * Dia of the wire sinks into the substrate. For
+        // example, Dia 1 and Penetration 0.2 raise it by 0.3.
         if (LayoutPars.BondType == BondType.WedgeBond || footIndex > 0)
-          FootSupportPt += Dia * (0.5 - LayoutPars.Penetration) * up;//move down toward bottom connector
+          FootSupportPt += Dia * (0.5 - LayoutPars.Penetration) * up;//wire center above the bond point
         return FootSupportPt;
       }
 
@@ -535,7 +536,8 @@ namespace IxviRia
       else
       {
         wirePolyObj.ChangeLayer(wireLayout.WirePolysrfLayer);
-        wirePolyObj.TemporaryUnlock(() => Doc.Objects.Replace(wirePolyObj.Id, polysrf));
+        if (!wirePolyObj.TemporaryUnlock(() => Doc.Objects.Replace(wirePolyObj.Id, polysrf)))
+          return false;
       }
 
       return true;

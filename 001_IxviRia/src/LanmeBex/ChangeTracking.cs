@@ -13,14 +13,14 @@ namespace LanmeBex
         /// </summary>
         protected virtual void SetAndNotify<T>(ref T field, T value, [CallerMemberName] string propertyName = "")
         {
-            // The event is raised before the field is assigned, so handlers that read the property
-            // still see the old value.
-            if (!EqualityComparer<T>.Default.Equals(field, value))
+            // The event is raised after the field is assigned, so handlers that read the property
+            // see the new value.
+            var changed = !EqualityComparer<T>.Default.Equals(field, value);
+            field = value;
+            if (changed)
             {
                 RaisePropertyChanged(propertyName);
             }
-
-            field = value;
         }
 
         /// <summary>
@@ -30,12 +30,9 @@ namespace LanmeBex
         protected virtual void SetNotifyListen<T>(ref T field, T value, [CallerMemberName] string propertyName = "") 
             where T : INotifyPropertyChanged
         {
-            // Raised before the swap, as in SetAndNotify. The old value is unsubscribed and the
+            // Raised after the swap, as in SetAndNotify. The old value is unsubscribed and the
             // new one subscribed even when the two are equal.
-            if (!EqualityComparer<T>.Default.Equals(field, value))
-            {
-                RaisePropertyChanged(propertyName);
-            }
+            var changed = !EqualityComparer<T>.Default.Equals(field, value);
 
             if (field != null)
             {
@@ -47,6 +44,11 @@ namespace LanmeBex
             if (value != null)
             {
                 value.PropertyChanged += RaisePropertyChanged;
+            }
+
+            if (changed)
+            {
+                RaisePropertyChanged(propertyName);
             }
         }
 

@@ -8,26 +8,15 @@ namespace LanmeBex
 
     using BrataLix;
 
-    enum Animals
-    {
-        [Description("Oh My Doggie")]
-        Dog,
-
-        [Description("Puss, Puss")]
-        Cat,
-
-        // No description
-        Bird
-    }
-
+    // Animals is declared in Animals.cs.
     internal class EnumDescriptionExample
     {
         public static void Run()
         {
             var test = Animals.Cat;
-            PrintGlobalMethod.Print(test.GetDescription()); // "Puss, Puss"
+            PrintGlobalMethod.Print(test.GetDescription()); // "Katze"
             test = Animals.Dog;
-            PrintGlobalMethod.Print(test.GetDescription()); // "Oh My Doggie"
+            PrintGlobalMethod.Print(test.GetDescription()); // "Hund"
             test = Animals.Bird;
             PrintGlobalMethod.Print(test.GetDescription()); // "Bird" (no description, fallback to variable's name)
             PrintGlobalMethod.Print(test.ToString());

@@ -34,15 +34,18 @@ namespace BrataLix
             foreach (var l in layers)
                 l.Unlock();
 
-            // If func throws, the layers are not restored and stay unlocked.
-            var output = func();
+            // The layers are restored even if func throws.
+            try
+            {
+                return func();
+            }
+            finally
+            {
+                layers.Reverse();
 
-            layers.Reverse();
-
-            foreach (var l in layers)
-                l.Restore();
-
-            return output;
+                foreach (var l in layers)
+                    l.Restore();
+            }
         }
 
         private class LayerLockStatus

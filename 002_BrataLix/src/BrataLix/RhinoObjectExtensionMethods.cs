@@ -19,15 +19,18 @@ namespace BrataLix
             obj.Document.Objects.Unlock(obj, true);
             var hideStatus = obj.IsHidden;
             obj.Document.Objects.Show(obj, true);
-            var output = LayerGlobalMethods.TemporaryUnlock(obj.Document, layer, func);
-
-            // If func throws, this restore is skipped and the object stays unlocked and shown.
-            if (unlockStatus)
-                obj.Document.Objects.Lock(obj, true);
-            if (hideStatus)
-                obj.Document.Objects.Hide(obj, true);
-
-            return output;
+            try
+            {
+                return LayerGlobalMethods.TemporaryUnlock(obj.Document, layer, func);
+            }
+            finally
+            {
+                // Restored even if func throws.
+                if (unlockStatus)
+                    obj.Document.Objects.Lock(obj, true);
+                if (hideStatus)
+                    obj.Document.Objects.Hide(obj, true);
+            }
 
         }
     }

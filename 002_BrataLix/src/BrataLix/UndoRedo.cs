@@ -21,7 +21,7 @@ namespace BrataLix
             Undo = undo;
             Redo = redo;
             Description = description;
-            Doc.AddCustomUndoEvent("UndoRedo", OnUndo);
+            Doc.AddCustomUndoEvent(Description, OnUndo);
         }
 
         public void OnUndo(object sender, CustomUndoEventArgs e)
@@ -29,8 +29,7 @@ namespace BrataLix
             Undo?.Invoke();
             // The new entry has undo and redo exchanged; it records itself with AddCustomUndoEvent
             // in its constructor.
-            var ur = new UndoRedo(Doc, Redo, Undo, "UndoRedo");
-            Doc.AddCustomUndoEvent(Description, ur.OnUndo);
+            new UndoRedo(Doc, Redo, Undo, Description);
         }
     }
 }

@@ -44,12 +44,10 @@ namespace BrataLix
 
         private void OnLostFocus(object sender, EventArgs e)
         {
-            // Setters fire only when the text differs from the value at focus time, so refocusing
-            // without edits commits nothing.
-            if (Text != oldText)
+            // Setters fire only when the text differs from the value at focus time and parses, so
+            // refocusing without edits or leaving invalid text commits nothing.
+            if (Text != oldText && TryParseSuccess)
             {
-                // TryParseResult is passed even when parsing failed, so the setter may receive a
-                // default value.
                 ValueSetter?.Invoke(TryParseResult);
                 TextSetter?.Invoke(Text);
             }

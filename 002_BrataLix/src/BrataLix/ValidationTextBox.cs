@@ -37,7 +37,7 @@ namespace BrataLix
 
         private void OnLostFocus(object sender, EventArgs e)
         {
-            if(Text != oldText)
+            if(Text != oldText && TryParseSuccess)
             {
                 ValueSetter?.Invoke(TryParseResult);
                 TextSetter?.Invoke(Text);

@@ -31,12 +31,9 @@ namespace LanmeBex
         protected virtual void SetNotifyListen<T>(ref T field, T value, [CallerMemberName] string propertyName = "")
             where T: INotifyPropertyChanged
         {
-            // The event fires before the field changes, so a handler reading the property here
-            // still sees the old value.
-            if (!EqualityComparer<T>.Default.Equals(field, value))
-            {
-                RaisePropertyChanged(propertyName);
-            }
+            // The event fires after the field changes, so a handler reading the property here
+            // sees the new value.
+            var changed = !EqualityComparer<T>.Default.Equals(field, value);
 
             // Unsubscribing from the old child first keeps a replaced child from still forwarding
             // its changes to this object.
@@ -52,6 +49,11 @@ namespace LanmeBex
                 // Child events are re-raised with the child as sender and the child's property
                 // name, not this object's.
                 value.PropertyChanged += RaisePropertyChanged;
+            }
+
+            if (changed)
+            {
+                RaisePropertyChanged(propertyName);
             }
         }
 

@@ -2,6 +2,7 @@ namespace BrataLix.LanmeBex
 {
     using System;
     using System.Collections.Generic;
+    using System.Globalization;
 
     /// <summary>
     /// Base type of a small JSON value tree. The indexers and conversions throw a FormatException
@@ -145,9 +146,8 @@ namespace BrataLix.LanmeBex
 
         public override string ToJson(int prettyness = 4)
         {
-            // This uses the current culture, so a comma decimal separator can appear in the
-            // output.
-            return Value.ToString();
+            // JSON numbers always use a point, whatever the user's culture.
+            return Value.ToString(CultureInfo.InvariantCulture);
         }
 
         public static implicit operator double (DalleMexJsonDouble mjd)
@@ -171,9 +171,26 @@ namespace BrataLix.LanmeBex
         }
         public override string ToJson(int prettyness = 4)
         {
-            // The value is wrapped in quotes without escaping, so quotes or backslashes inside it
-            // are written as they are.
-            return '"' + Value + '"';
+            return Quote(Value);
+        }
+
+        /// <summary>
+        /// Wraps the text in quotes and escapes quotes, backslashes and control characters, as
+        /// JSON requires.
+        /// </summary>
+        internal static string Quote(string text)
+        {
+            var sb = new System.Text.StringBuilder("\"");
+            foreach (char c in text)
+            {
+                if (c == '"' || c == '\\')
+                    sb.Append('\\').Append(c);
+                else if (c < ' ')
+                    sb.Append("\\u").Append(((int)c).ToString("x4"));
+                else
+                    sb.Append(c);
+            }
+            return sb.Append('"').ToString();
         }
 
         /// <summary>
@@ -206,6 +223,19 @@ namespace BrataLix.LanmeBex
         public override string ToJson(int prettyness = 4)
         {
             return "null";
+        }
+
+        /// <summary>
+        /// Every null node equals every other, so a list finds its stored nulls.
+        /// </summary>
+        public override bool Equals(object obj)
+        {
+            return obj is DalleMexJsonNull;
+        }
+
+        public override int GetHashCode()
+        {
+            return 0;
         }
     }
 }

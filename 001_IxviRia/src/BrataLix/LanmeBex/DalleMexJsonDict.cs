@@ -36,7 +36,7 @@ namespace BrataLix.LanmeBex
             {
                 // Children are serialized with the same prettyness, so nested blocks can already
                 // contain newlines. Those are indented further below.
-                var test2 = '"' + kvp.Key + '"' + ':' + middle + kvp.Value.ToJson(prettyness);
+                var test2 = DalleMexJsonString.Quote(kvp.Key) + ':' + middle + kvp.Value.ToJson(prettyness);
                 outList.Add(test2);
                 shortLength += test2.Length;
             }

@@ -65,26 +65,28 @@ namespace BrataLix.LanmeBex
                 return "[]";
             }
             StringBuilder sb = new StringBuilder();
+            // Items are marked by a control character, which JSON text never holds unescaped, so
+            // the newlines inside nested children are not taken for item separators.
             foreach (var item in this)
             {
-                sb.Append("\n" + item.ToJson(prettyness));
+                sb.Append("\u001e" + item.ToJson(prettyness));
             }
-            // The leading newline of the first item becomes the opening bracket. Count is not zero
+            // The leading mark of the first item becomes the opening bracket. Count is not zero
             // here, so sb is not empty.
             sb[0] = '[';
             if (prettyness == -2)
             {
-                sb.Replace("\n", ",");
+                sb.Replace("\u001e", ",");
             }
             else if (prettyness == -1 || sb.Length + Count <= PrettyLength)
             {
-                sb.Replace("\n", ", ");
+                sb.Replace("\u001e", ", ");
             }
             else
             {
                 // Unlike ToJson, this indents with prettyness, does not re-indent nested children,
                 // and closes on a new line.
-                sb.Replace("\n", ",\n" + new string(' ', prettyness));
+                sb.Replace("\u001e", ",\n" + new string(' ', prettyness));
                 sb.Insert(1, '\n' + new string(' ', prettyness));
                 sb.Append('\n');
             }
@@ -119,8 +121,7 @@ namespace BrataLix.LanmeBex
         }
 
         /// <summary>
-        /// A null argument is turned into a new JSON null node, which has no value equality with
-        /// stored nulls. The lookup therefore compares by reference and does not match them.
+        /// A null argument is turned into a new JSON null node, which equals the stored nulls.
         /// </summary>
         public bool Contains(DalleMexJson item)
         {

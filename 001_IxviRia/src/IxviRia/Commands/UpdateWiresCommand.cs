@@ -51,7 +51,7 @@ namespace IxviRia.Commands
             // Every wire is rebuilt before the dialog is created.
             WireDef.UpdateAllWires(doc, updateHidden: true);
 
-            // The dialog is built but ShowModal is never called on it here.
+            // The dialog shows itself from its constructor when it finds objects to deal with.
             new Views.UpdateWiresDialog(doc);
 
             doc.Views.Redraw();

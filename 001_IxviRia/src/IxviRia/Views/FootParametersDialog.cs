@@ -143,7 +143,7 @@ namespace IxviRia.Views {
 			}
 
 			// display changes
-			WireDefs[0]?.Id.Object()?.Document.Views.Redraw();
+			WireDefs.FirstOrDefault()?.Id.Object()?.Document.Views.Redraw();
 		}
 
 		/// <summary>Event handler that applies the settings and closes the dialog.</summary>

@@ -27,8 +27,7 @@ namespace IxviRia.Views
     LoopRow[] LoopRows;
 
     /// <summary>
-    /// Wires edited by this dialog. Apply indexes it from position 0, so it is expected to hold at
-    /// least one wire.
+    /// Wires edited by this dialog. Apply redraws the document of the first one, if there is one.
     /// </summary>
     IList<WireDef> WireDefs { get; set; }
     
@@ -227,8 +226,9 @@ namespace IxviRia.Views
         wireDef.IsChanged |= isModified;
       }
       // A single redraw is enough because all wires are assumed to share the first wire's
-      // document. The null checks guard against an object that can no longer be found.
-      WireDefs[0]?.Id.Object()?.Document.Views.Redraw();
+      // document. The null checks guard against an empty list and an object that can no longer
+      // be found.
+      WireDefs.FirstOrDefault()?.Id.Object()?.Document.Views.Redraw();
 
     }
 

@@ -294,11 +294,12 @@ namespace IxviRia.Views
                 TryParse = nameValidator.Validator,
                 Text = SelectedTemplateName
             };
-            if (dialog.ShowModal(RhinoEtoApp.MainWindow) == DialogResult.Ok)
+            // Confirming the unchanged name leaves everything as it is.
+            if (dialog.ShowModal(RhinoEtoApp.MainWindow) == DialogResult.Ok && dialog.Text != SelectedTemplateName)
             {
                 var newTemplateName = dialog.Text;
                 // Add before Remove so the template object is never out of the dictionary; Add
-                // throws if the name exists, which the validator is relied on to prevent.
+                // throws if the name exists, which the validator and the check above prevent.
                 DocumentData.DocData.WireTemplates.Add(newTemplateName, DocumentData.DocData.WireTemplates[SelectedTemplateName]);
                 DocumentData.DocData.WireTemplates.Remove(SelectedTemplateName);
 
