@@ -245,7 +245,7 @@ namespace IxviRia
         {
           // The unequal factors break ties: when |X| equals |Y| the scaled Y wins. Because Z is
           // checked after X and Y without an else, it can override them.
-          rawDir.X *= 1.0001; rawDir.Y *= 1.0002; rawDir.Z *= 1.0000; // add some skew so ==max distinguishes better
+          rawDir.X *= Globals.X_PREFERENCE; rawDir.Y *= Globals.Y_PREFERENCE; rawDir.Z *= Globals.Z_PREFERENCE; // add some skew so ==max distinguishes better
           double max = rawDir.MaximumCoordinate;
           if (Math.Abs(rawDir.X) >= max)
           { rawDir.Y = 0; rawDir.Z = 0; }

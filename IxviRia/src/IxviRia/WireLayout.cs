@@ -94,7 +94,7 @@ namespace IxviRia
                 RDo.Layer layer = Doc.Layers.FindId(_wireCrvLayerId);
                 if (layer == null)
                 {
-                    layer = NewAssotiatedLayer<WireCrvLayerData>("WireCrv");
+                    layer = NewAssotiatedLayer<WireCrvLayerData>(Globals.newWireCrvLayerName);
                     if (layer == null)
                         return null;
 
@@ -121,7 +121,7 @@ namespace IxviRia
                 RDo.Layer layer = Doc.Layers.FindId(_wirePolysrfLayerId);
                 if (layer == null)
                 {
-                    layer = NewAssotiatedLayer<WirePolysrfLayerData>("WirePolysrf");
+                    layer = NewAssotiatedLayer<WirePolysrfLayerData>(Globals.newWirePolysrfLayerName);
                     if (layer == null)
                         return null;
 
@@ -180,7 +180,7 @@ namespace IxviRia
         {
             WireLayout wl = new WireLayout() { Doc = doc };
 
-            RDo.Layer layer = NewLayer(doc, "WireDef", parentLayer);
+            RDo.Layer layer = NewLayer(doc, Globals.newWireDefLayerName, parentLayer);
             if (layer == null)
                 return null;
 

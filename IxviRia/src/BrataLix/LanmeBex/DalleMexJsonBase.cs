@@ -144,7 +144,7 @@ namespace BrataLix.LanmeBex
             Value = d;
         }
 
-        public override string ToJson(int prettyness = 4)
+        public override string ToJson(int prettyness = DefaultIndent)
         {
             // JSON numbers always use a point, whatever the user's culture.
             return Value.ToString(CultureInfo.InvariantCulture);
@@ -169,7 +169,7 @@ namespace BrataLix.LanmeBex
                 Value = str;
             }
         }
-        public override string ToJson(int prettyness = 4)
+        public override string ToJson(int prettyness = DefaultIndent)
         {
             return Quote(Value);
         }
@@ -209,7 +209,7 @@ namespace BrataLix.LanmeBex
         {
             Value = b;
         }
-        public override string ToJson(int prettyness = 4)
+        public override string ToJson(int prettyness = DefaultIndent)
         {
             if (Value)
             {
@@ -220,7 +220,7 @@ namespace BrataLix.LanmeBex
     }
     public class DalleMexJsonNull : DalleMexJson
     {
-        public override string ToJson(int prettyness = 4)
+        public override string ToJson(int prettyness = DefaultIndent)
         {
             return "null";
         }

@@ -75,9 +75,9 @@ namespace IxviRia.Views {
 				FootRows[index].RotComboBox.DataStore = collectedRot[index];
 				// Equal strings collapse in the hash set, so one entry means every wire reaching
 				// this row agrees. More entries are shown as "varies".
-				FootRows[index].RotComboBox.SetVariesOrUniqeValue("varies");
+				FootRows[index].RotComboBox.SetVariesOrUniqeValue(Globals.varies);
 				FootRows[index].SPParsComboBox.DataStore = collectedSPPars[index];
-				FootRows[index].SPParsComboBox.SetVariesOrUniqeValue("varies");
+				FootRows[index].SPParsComboBox.SetVariesOrUniqeValue(Globals.varies);
 				var collectedRotRef_ = collectedRotRef[index].ToArray();
 				// An empty set also falls through to Varies.
 				if (collectedRotRef_.Length == 1) // unique value
@@ -179,9 +179,9 @@ namespace IxviRia.Views {
 
 		/// <summary>Constructor of a row: a label, then the foot's rotation, rotation reference and support point parameters, in HeaderRow's column order.</summary>
 		internal FootRow(string label, FootType footType, bool enabled = true) {
-			RotComboBox = new ValidationComboBox<double>() { TryParse = new ParseAndValidateNumber<double>().TryParse, Width = 50, DataStore = new List<string>() { "varies" }, ToolTip = "Rotation of the foot in degrees about the up direction." };
+			RotComboBox = new ValidationComboBox<double>() { TryParse = new ParseAndValidateNumber<double>().TryParse, Width = 50, DataStore = new List<string>() { Globals.varies }, ToolTip = "Rotation of the foot in degrees about the up direction." };
 			RotRefDropDown = new DescribedEnumDropDown<RotRef>(RotRefs(footType)) { Width = 110, ToolTip = "Reference direction that the rotation turns from." };
-			SPParsComboBox = new ValidationComboBox<double[]>() { TryParse = Foot.SPParsParse, Width = 130, DataStore = new List<string>() { "varies" }, ToolTip = "Parameters for support points, separated by spaces and strictly increasing." };
+			SPParsComboBox = new ValidationComboBox<double[]>() { TryParse = Foot.SPParsParse, Width = 130, DataStore = new List<string>() { Globals.varies }, ToolTip = "Parameters for support points, separated by spaces and strictly increasing." };
 			Enabled = enabled;
 
 			Cells.Add(new Label { Text = label });

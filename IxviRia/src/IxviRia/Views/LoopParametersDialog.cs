@@ -99,7 +99,7 @@ namespace IxviRia.Views
         loopRow.HeightComboBox.DataStore = loopHeights[i];
         // Presumably this shows the single value when the set has exactly one entry and "varies"
         // otherwise. For example, heights {2, 3} give "varies", while {2} gives "2".
-        loopRow.HeightComboBox.SetVariesOrUniqeValue("varies");
+        loopRow.HeightComboBox.SetVariesOrUniqeValue(Globals.varies);
 
         // loop height reference drop down shows a unique value (e.g. east) if all wires have a loop with that height reference, otherwise varies
         var distinctHRs = loopHeightRefs[i].ToArray();
@@ -116,12 +116,12 @@ namespace IxviRia.Views
         }
 
         loopRow.SPParsComboBox.DataStore = loopSPPars[i];
-        loopRow.SPParsComboBox.SetVariesOrUniqeValue("varies");
+        loopRow.SPParsComboBox.SetVariesOrUniqeValue(Globals.varies);
 
         loopRow.ShiftAComboBox.DataStore = loopShiftAs[i];
         loopRow.ShiftBComboBox.DataStore = loopShiftBs[i];
-        loopRow.ShiftAComboBox.SetVariesOrUniqeValue("varies");
-        loopRow.ShiftBComboBox.SetVariesOrUniqeValue("varies");
+        loopRow.ShiftAComboBox.SetVariesOrUniqeValue(Globals.varies);
+        loopRow.ShiftBComboBox.SetVariesOrUniqeValue(Globals.varies);
       }
 
       //==========================================================
@@ -316,11 +316,11 @@ namespace IxviRia.Views
     {
       // Starts with the single entry "varies". The constructor of the dialog replaces the data
       // store with the collected values.
-      HeightComboBox = new ValidationComboBox<double>() { TryParse = new ParseAndValidateNumber<double>().TryParse, Enabled = enabled, Width = 50, DataStore = new List<string>() { "varies" }, ToolTip = "Height of wire's hump above wire's base. Multiple different heights separated by spaces." };
+      HeightComboBox = new ValidationComboBox<double>() { TryParse = new ParseAndValidateNumber<double>().TryParse, Enabled = enabled, Width = 50, DataStore = new List<string>() { Globals.varies }, ToolTip = "Height of wire's hump above wire's base. Multiple different heights separated by spaces." };
       HeightRefDropDown = new DescribedEnumDropDown<HeightRef>() { Enabled = enabled, Width = 110, ToolTip = "Height reference of loop. Reference of the wire's hump height (e.g. local up, east, west)." };
-      SPParsComboBox = new ValidationComboBox<double[]>() { TryParse = Loop.SPParsParse, Enabled = enabled, Width = 130, DataStore = new List<string>() { "varies" }, ToolTip = "Parameters for support points. One or two coeffients separated by spaces. One places two supports close to the hump, two coefficents place a leg somewhere between base and hump." };
-      ShiftAComboBox = new ValidationComboBox<double>() { TryParse = new ParseAndValidateNumber<double>().TryParse, Enabled = enabled, Width = 50, DataStore = new List<string>() { "varies" }, ToolTip = "Shifts hump to the side (exists only for arc shaped loops) (relative distance, 1: start, 0: middle)." };
-      ShiftBComboBox = new ValidationComboBox<double>() { TryParse = new ParseAndValidateNumber<double>().TryParse, Enabled = enabled, Width = 50, DataStore = new List<string>() { "varies" }, ToolTip = "Shifts hump to the side (exists only for arc shaped loops) (relative distance, 1: start, 0: middle)." };
+      SPParsComboBox = new ValidationComboBox<double[]>() { TryParse = Loop.SPParsParse, Enabled = enabled, Width = 130, DataStore = new List<string>() { Globals.varies }, ToolTip = "Parameters for support points. One or two coeffients separated by spaces. One places two supports close to the hump, two coefficents place a leg somewhere between base and hump." };
+      ShiftAComboBox = new ValidationComboBox<double>() { TryParse = new ParseAndValidateNumber<double>().TryParse, Enabled = enabled, Width = 50, DataStore = new List<string>() { Globals.varies }, ToolTip = "Shifts hump to the side (exists only for arc shaped loops) (relative distance, 1: start, 0: middle)." };
+      ShiftBComboBox = new ValidationComboBox<double>() { TryParse = new ParseAndValidateNumber<double>().TryParse, Enabled = enabled, Width = 50, DataStore = new List<string>() { Globals.varies }, ToolTip = "Shifts hump to the side (exists only for arc shaped loops) (relative distance, 1: start, 0: middle)." };
 
       // The cell order must match the HeaderRow captions: label, height, reference, support
       // points, shift A, shift B.

@@ -240,7 +240,7 @@ namespace IxviRia.Views
 
             // The name is inverted: true means the selected template is not Factory Defaults, so
             // it may be edited, renamed and deleted.
-            bool templateIsDefault = SelectedTemplateName != "Factory Defaults";
+            bool templateIsDefault = SelectedTemplateName != DocumentData.FACTORY_DEFAULTS;
             // On Factory Defaults the box can only be enabled while unchecked; once it is the
             // default it cannot be unchecked, so the document always has a default template.
             UseTemplateCheckBox.Enabled = templateIsDefault || UseTemplateCheckBox.Checked == false;
@@ -262,7 +262,7 @@ namespace IxviRia.Views
 
                 // Factory Defaults is the fallback when a default is cleared or deleted, so once
                 // it is chosen the box is locked.
-                if (SelectedTemplateName == "Factory Defaults")
+                if (SelectedTemplateName == DocumentData.FACTORY_DEFAULTS)
                 {
                     // CheckBox can't be unchecked if the template used is the Factory Defaults.
                     UseTemplateCheckBox.Enabled = false;
@@ -272,7 +272,7 @@ namespace IxviRia.Views
             {
                 // If this template is the one used for new wired, set the new wire template to the Factory Defaults template.
                 if (SelectedTemplateName == DocumentData.DocData.TemplateForNewWires)
-                    DocumentData.DocData.TemplateForNewWires = "Factory Defaults";
+                    DocumentData.DocData.TemplateForNewWires = DocumentData.FACTORY_DEFAULTS;
             }
         }
 
@@ -376,12 +376,12 @@ namespace IxviRia.Views
                 // always stays in the dictionary.
                 DocumentData.DocData.WireTemplates.Remove(SelectedTemplateName);
                 if (DocumentData.DocData.TemplateForNewWires == SelectedTemplateName)
-                    DocumentData.DocData.TemplateForNewWires = "Factory Defaults";
+                    DocumentData.DocData.TemplateForNewWires = DocumentData.FACTORY_DEFAULTS;
 
                 TemplateDropDown.DataStore = new DataStoreCollection<string>(DocumentData.DocData.WireTemplates.Keys);
                 // Going through the property refreshes the rows, so no control stays bound to the
                 // deleted template.
-                SelectedTemplateName = "Factory Defaults";
+                SelectedTemplateName = DocumentData.FACTORY_DEFAULTS;
             }
         }
 
