@@ -16,10 +16,10 @@ namespace BrataLix
             {
                 // The value is found by matching descriptions, so two members with the same
                 // description resolve to the first one declared.
-                foreach (var str in (T[])Enum.GetValues(typeof(T)))
+                foreach (var member in (T[])Enum.GetValues(typeof(T)))
                 {
-                    if (str.GetDescription() == (string)this.SelectedValue)
-                        return str;
+                    if (member.GetDescription() == (string)this.SelectedValue)
+                        return member;
 
                 }
                 // Returns default(T) when nothing is selected or the text matches no member.
@@ -79,10 +79,10 @@ namespace BrataLix
         {
             get
             {
-                foreach (var str in (T[])Enum.GetValues(typeof(T)))
+                foreach (var member in (T[])Enum.GetValues(typeof(T)))
                 {
-                    if (str.GetDescription() == (string)this.SelectedValue)
-                        return str;
+                    if (member.GetDescription() == (string)this.SelectedValue)
+                        return member;
                 }
                 return default(T);
             }

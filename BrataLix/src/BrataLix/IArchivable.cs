@@ -160,9 +160,9 @@ namespace BrataLix
 		public static T CloneArchivable<T>(this T archivable) where T : IArchivable, new()
 		{
 			var dict = archivable.ToArchive().Clone();
-			var apv = new T();
-			apv.FromArchive(dict);
-			return apv;
+			var clone = new T();
+			clone.FromArchive(dict);
+			return clone;
 		}
 
 		#endregion Archivable extension methods

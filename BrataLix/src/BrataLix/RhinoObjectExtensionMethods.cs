@@ -15,9 +15,9 @@ namespace BrataLix
                 return default(T);
 
             // The states are read before unlocking and showing so they can be restored afterward.
-            var unlockStatus = obj.IsLocked;
+            var wasLocked = obj.IsLocked;
             obj.Document.Objects.Unlock(obj, true);
-            var hideStatus = obj.IsHidden;
+            var wasHidden = obj.IsHidden;
             obj.Document.Objects.Show(obj, true);
             try
             {
@@ -26,9 +26,9 @@ namespace BrataLix
             finally
             {
                 // Restored even if func throws.
-                if (unlockStatus)
+                if (wasLocked)
                     obj.Document.Objects.Lock(obj, true);
-                if (hideStatus)
+                if (wasHidden)
                     obj.Document.Objects.Hide(obj, true);
             }
 

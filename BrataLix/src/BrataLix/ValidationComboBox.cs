@@ -83,22 +83,22 @@ namespace BrataLix
         /// </summary>
         public void SetVariesOrUniqeValue(string varies)
         {
-            var indsArray = new List<string>();
+            var entries = new List<string>();
             
-            foreach (var ind in DataStore)
+            foreach (var entry in DataStore)
             {
-                indsArray.Add(ind.ToString());
+                entries.Add(entry.ToString());
             }
 
-            indsArray.Sort();
+            entries.Sort();
 
-            indsArray.Insert(0, varies);
+            entries.Insert(0, varies);
 
-            DataStore = indsArray;
+            DataStore = entries;
 
-            if (indsArray.Count == 2)
+            if (entries.Count == 2)
             {
-                Text = indsArray[1];
+                Text = entries[1];
                 return;
             }
 

@@ -13,14 +13,14 @@ namespace LanmeBex
     {
         public static void Run()
         {
-            var ani1 = Animals.Cat;
+            var cat = Animals.Cat;
             // Members without a Description attribute print their enum name instead.
-            PrintGlobalMethod.Print(ani1.GetDescription());
-            var ani2 = Animals.Dog;
-            PrintGlobalMethod.Print(ani2.GetDescription());
-            var ani3 = Animals.Bird;
-            PrintGlobalMethod.Print(ani3.GetDescription());
-            PrintGlobalMethod.Print(ani3.ToString());  // Bird
+            PrintGlobalMethod.Print(cat.GetDescription());
+            var dog = Animals.Dog;
+            PrintGlobalMethod.Print(dog.GetDescription());
+            var bird = Animals.Bird;
+            PrintGlobalMethod.Print(bird.GetDescription());
+            PrintGlobalMethod.Print(bird.ToString());  // Bird
         }
  
     }

@@ -20,11 +20,11 @@ namespace IxviRia
             {
                 if (numStrs[i] == "")
                     continue;
-                if (double.TryParse(numStrs[i], out double inputIJ))
+                if (double.TryParse(numStrs[i], out double value))
                 {
                     // Equal values fail too; the order must be strictly increasing.
-                    if (spParsL.Count == 0 || inputIJ > spParsL[spParsL.Count - 1])
-                        spParsL.Add(inputIJ);
+                    if (spParsL.Count == 0 || value > spParsL[spParsL.Count - 1])
+                        spParsL.Add(value);
                     else
                     {
                         errorMessage = "Sequence of values must be strictly increasing.";

@@ -69,12 +69,12 @@ namespace IxviRia
     {
       result = new IsWireDefResult();
       if (id.Object() == null) return false;
-      var Archive = PlugInData.LoadArchive<WireDef>(id, null);
-      if (Archive is null) return false;
-      result.ArchId = (ObjId) Archive.GetGuid("Id");
+      var archive = PlugInData.LoadArchive<WireDef>(id, null);
+      if (archive is null) return false;
+      result.ArchId = (ObjId) archive.GetGuid("Id");
       if (!(id.Object() is CurveObject curveOb) || !curveOb.CurveGeometry.TryGetPolyline(out Polyline polyline))
         return false;
-      List<Vector3d> bondVectors = Archive.GetVector3dList("BondVectors");
+      List<Vector3d> bondVectors = archive.GetVector3dList("BondVectors");
       // A different point count means the stored bond data cannot describe this polyline.
       if (polyline.Count - 1 != bondVectors.Count) return false;
       result.IsWireDef = true;
@@ -89,8 +89,8 @@ namespace IxviRia
       for (int i = 0; i < polyLineVectors.Count - 1; i++)
       {
         double polyProd = polyLineVectors[i] * polyLineVectors[i + 1];
-        double BbProd = bondVectors[i] * bondVectors[i + 1];
-        if (Math.Abs(polyProd - BbProd) >= epsilon) return false;
+        double bondProd = bondVectors[i] * bondVectors[i + 1];
+        if (Math.Abs(polyProd - bondProd) >= epsilon) return false;
       }
       result.IsValidWireDef = true; // passed all tests
       return true;
@@ -199,12 +199,12 @@ namespace IxviRia
 
       int nBonds = polyline.Count - 1;
       int nFeet = polyline.Count;
-      var  _bondVectors = new Vector3d[nBonds]; //line segments bond vectors
+      var  currentBondVectors = new Vector3d[nBonds]; //line segments bond vectors
       for (int i = 0; i < polyline.Count - 1; i++)
-        _bondVectors[i] = polyline[i + 1] - polyline[i];
+        currentBondVectors[i] = polyline[i + 1] - polyline[i];
       // The property is reassigned only on a real change, so a notification is raised only then.
-      if (BondVectors is null || !BondVectors.SequenceEqual(_bondVectors))
-        BondVectors = _bondVectors;
+      if (BondVectors is null || !BondVectors.SequenceEqual(currentBondVectors))
+        BondVectors = currentBondVectors;
 
       //make directions and points of footSupport
       footDirs = new Vector3d[nFeet];
@@ -336,17 +336,17 @@ namespace IxviRia
 
         //raise loop parallel to up vector, connect to loop cons, loop points on the original wire plane
 
-        var profileLLine = new Line(fLoopMid, eLoopMid);
+        var profileLine = new Line(fLoopMid, eLoopMid);
         // The raised line is clipped to the two planes normal to the bond through its end points,
         // so each loop end sits above its own bond end. A line parallel to the planes gives no
         // curve.
         Plane profilePlane = new Plane(polyline[ii], v);
-        if (Intersection.LinePlane(profileLLine, profilePlane, out double t)) 
-          fLoopMid = profileLLine.PointAt(t);
+        if (Intersection.LinePlane(profileLine, profilePlane, out double t)) 
+          fLoopMid = profileLine.PointAt(t);
         else return null;
         profilePlane = new Plane(polyline[ii + 1], v);
-        if (Intersection.LinePlane(profileLLine, profilePlane, out t))
-          eLoopMid = profileLLine.PointAt(t);
+        if (Intersection.LinePlane(profileLine, profilePlane, out t))
+          eLoopMid = profileLine.PointAt(t);
         else return null;
 
         loopMids[ii] = (fLoopMid + eLoopMid) / 2;

@@ -221,13 +221,13 @@ namespace IxviRia
                 return wl;
 
             #region Is current layer a WireCrvLayer or a WirePolysrfLayer?
-            AssociatedObject assObj;
-            assObj = PlugInData.Load<WireCrvLayerData>(layer.Id, doc);
-            if (assObj == null)
-                assObj = PlugInData.Load<WirePolysrfLayerData>(layer.Id, doc);
-            if (assObj != null)
+            AssociatedObject layerData;
+            layerData = PlugInData.Load<WireCrvLayerData>(layer.Id, doc);
+            if (layerData == null)
+                layerData = PlugInData.Load<WirePolysrfLayerData>(layer.Id, doc);
+            if (layerData != null)
             {
-                wl = PlugInData.Load<WireLayout>(assObj.MasterId, doc);
+                wl = PlugInData.Load<WireLayout>(layerData.MasterId, doc);
                 if (wl != null)
                     return wl;
             }

@@ -57,20 +57,20 @@ namespace BrataLix.LanmeBex
         {
             get
             {
-                DalleMexJsonDict dct = this as DalleMexJsonDict;
-                if (dct != null)
+                DalleMexJsonDict dict = this as DalleMexJsonDict;
+                if (dict != null)
                 {
-                    return dct[key];
+                    return dict[key];
                 }
 
                 throw new FormatException("Dictionary expected where other type found.");
             }
             set
             {
-                DalleMexJsonDict dct = this as DalleMexJsonDict;
-                if (dct != null)
+                DalleMexJsonDict dict = this as DalleMexJsonDict;
+                if (dict != null)
                 {
-                    dct[key] = value;
+                    dict[key] = value;
                     return;
                 }
 
@@ -104,32 +104,32 @@ namespace BrataLix.LanmeBex
         /// This conversion throws on any other node type, including a null node. There is no
         /// conversion from a bool or string node to a number.
         /// </summary>
-        public static implicit operator double (DalleMexJson mje)
+        public static implicit operator double (DalleMexJson node)
         {
-            DalleMexJsonDouble mjsd = mje as DalleMexJsonDouble;
-            if (mjsd != null)
+            DalleMexJsonDouble doubleNode = node as DalleMexJsonDouble;
+            if (doubleNode != null)
             {
-                return mjsd.Value;
+                return doubleNode.Value;
             }
             throw new FormatException("Error in data structure. Double expected, other type found.");
         }
 
-        public static implicit operator string (DalleMexJson mje)
+        public static implicit operator string (DalleMexJson node)
         {
-            DalleMexJsonString mjsd = mje as DalleMexJsonString;
-            if (mjsd != null)
+            DalleMexJsonString stringNode = node as DalleMexJsonString;
+            if (stringNode != null)
             {
-                return mjsd.Value;
+                return stringNode.Value;
             }
             throw new FormatException("Error in data structure. String expected, other type found.");
         }
 
-        public static implicit operator bool (DalleMexJson mje)
+        public static implicit operator bool (DalleMexJson node)
         {
-            DalleMexJsonBool mjsd = mje as DalleMexJsonBool;
-            if (mjsd != null)
+            DalleMexJsonBool boolNode = node as DalleMexJsonBool;
+            if (boolNode != null)
             {
-                return mjsd.Value;
+                return boolNode.Value;
             }
             throw new FormatException("Error in data structure. Bool expected, other type found.");
         }
@@ -150,9 +150,9 @@ namespace BrataLix.LanmeBex
             return Value.ToString(CultureInfo.InvariantCulture);
         }
 
-        public static implicit operator double (DalleMexJsonDouble mjd)
+        public static implicit operator double (DalleMexJsonDouble node)
         {
-            return mjd.Value;
+            return node.Value;
         }
     }
     public class DalleMexJsonString : DalleMexJson

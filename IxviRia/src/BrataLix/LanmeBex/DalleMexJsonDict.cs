@@ -36,9 +36,9 @@ namespace BrataLix.LanmeBex
             {
                 // Children are serialized with the same prettyness, so nested blocks can already
                 // contain newlines. Those are indented further below.
-                var test2 = DalleMexJsonString.Quote(kvp.Key) + ':' + middle + kvp.Value.ToJson(prettyness);
-                outList.Add(test2);
-                shortLength += test2.Length;
+                var itemJson = DalleMexJsonString.Quote(kvp.Key) + ':' + middle + kvp.Value.ToJson(prettyness);
+                outList.Add(itemJson);
+                shortLength += itemJson.Length;
             }
 
             if (prettyness == -2)

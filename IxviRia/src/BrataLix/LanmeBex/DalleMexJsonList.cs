@@ -12,7 +12,7 @@ namespace BrataLix.LanmeBex
     public class DalleMexJsonList : DalleMexJson, IList<DalleMexJson>
     {
         // No dictionary - no record of positions changes nor deleted positions.
-        private readonly List<DalleMexJson> L = new List<DalleMexJson>();
+        private readonly List<DalleMexJson> Items = new List<DalleMexJson>();
 
         public override string ToJson(int prettyness = DefaultIndent)
         {
@@ -23,11 +23,11 @@ namespace BrataLix.LanmeBex
 
             List<string> outList = new List<string>();
             int shortLength = 0;
-            foreach (var kvp in this)
+            foreach (var item in this)
             {
-                var test2 = kvp.ToJson(prettyness);
-                outList.Add(test2);
-                shortLength += test2.Length;
+                var itemJson = item.ToJson(prettyness);
+                outList.Add(itemJson);
+                shortLength += itemJson.Length;
             }
 
             if (prettyness == -2)
@@ -100,14 +100,14 @@ namespace BrataLix.LanmeBex
         //------------------
         public DalleMexJson this[int index]
         {
-            get => L[index];
+            get => Items[index];
             set
             {
                 if (value == null)
                 {
                     value = new DalleMexJsonNull();
                 }
-                L[index] = value;
+                Items[index] = value;
             }
         }
 
@@ -117,7 +117,7 @@ namespace BrataLix.LanmeBex
             {
                 item = new DalleMexJsonNull();
             }
-            L.Add(item);
+            Items.Add(item);
         }
 
         /// <summary>
@@ -129,7 +129,7 @@ namespace BrataLix.LanmeBex
             {
                 item = new DalleMexJsonNull();
             }
-            return L.Contains(item);
+            return Items.Contains(item);
         }
 
         public void CopyTo(DalleMexJson[] array, int arrayIndex)
@@ -141,7 +141,7 @@ namespace BrataLix.LanmeBex
                     array[i] = new DalleMexJsonNull();
                 }
             }
-            L.CopyTo(array, arrayIndex);
+            Items.CopyTo(array, arrayIndex);
         }
 
         public int IndexOf(DalleMexJson item)
@@ -150,7 +150,7 @@ namespace BrataLix.LanmeBex
             {
                 item = new DalleMexJsonNull();
             }
-            return L.IndexOf(item);
+            return Items.IndexOf(item);
         }
 
         public void Insert(int index, DalleMexJson item)
@@ -159,7 +159,7 @@ namespace BrataLix.LanmeBex
             {
                 item = new DalleMexJsonNull();
             }
-            L.Insert(index, item);
+            Items.Insert(index, item);
         }
 
         public bool Remove(DalleMexJson item)
@@ -168,28 +168,28 @@ namespace BrataLix.LanmeBex
             {
                 item = new DalleMexJsonNull();
             }
-            return L.Remove(item);
+            return Items.Remove(item);
         }
-        public int Count => L.Count;
+        public int Count => Items.Count;
 
-        public bool IsReadOnly => ((IList)L).IsReadOnly;
+        public bool IsReadOnly => ((IList)Items).IsReadOnly;
         public void Clear()
         {
-            L.Clear();
+            Items.Clear();
         }
 
         public IEnumerator<DalleMexJson> GetEnumerator()
         {
-            return L.GetEnumerator();
+            return Items.GetEnumerator();
         }
         public void RemoveAt(int index)
         {
-            L.RemoveAt(index);
+            Items.RemoveAt(index);
         }
 
         IEnumerator IEnumerable.GetEnumerator()
         {
-            return (IEnumerator<DalleMexJson>)L.GetEnumerator();
+            return (IEnumerator<DalleMexJson>)Items.GetEnumerator();
         }
     }
 }

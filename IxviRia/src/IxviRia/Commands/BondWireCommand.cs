@@ -32,8 +32,8 @@ namespace IxviRia.Commands
         private Result MainAction(RhinoDoc doc)
         {
             // Get the current wire layout.
-            var currentLyoData = WireLayout.CurrentLayoutAsk(doc);
-            if (currentLyoData == null)
+            var currentLayout = WireLayout.CurrentLayoutAsk(doc);
+            if (currentLayout == null)
                 return Result.Cancel;
 
             // Get src and dst points and check they can go in the current layout.
@@ -42,11 +42,11 @@ namespace IxviRia.Commands
                 FirstPointPrompt = "Select source bond point",
                 SecondPointPrompt = "Select destination bond point",
                 MaxPointCount = 2
-            }.Get(out Polyline srcTrgtPnts);
+            }.Get(out Polyline bondPoints);
             if (rc != Result.Success)
                 return rc;
 
-            WireDef wireDef = WireDef.NewWire(doc, srcTrgtPnts);
+            WireDef wireDef = WireDef.NewWire(doc, bondPoints);
             // A null result is treated as failure, as when the points do not fit the current
             // layout.
             if (wireDef == null)

@@ -139,7 +139,7 @@ namespace IxviRia.Commands
         /// <summary>
         /// Print a list of mixed values.
         /// </summary>
-        public static void ToJson1()
+        public static void MixedValuesToJson()
         {
             DalleMexJsonList list = new DalleMexJsonList();
             list.Add(new DalleMexJsonDouble(3.14));

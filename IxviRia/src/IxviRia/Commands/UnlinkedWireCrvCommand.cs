@@ -61,7 +61,7 @@ namespace IxviRia.Commands
                 WireLayout wl = wireDef.GetWireLayout();
                 if (wl == null) continue;
 
-                NurbsCurve crv = wireDef.GetWireCrvGeometry(out Point3d[] sourcePoints, out Vector3d[] sourceVectors);
+                NurbsCurve crv = wireDef.GetWireCrvGeometry(out Point3d[] footPoints, out Vector3d[] footDirs);
 
                 if (crv != null)
                 {

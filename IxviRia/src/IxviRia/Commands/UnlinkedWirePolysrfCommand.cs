@@ -60,12 +60,12 @@ namespace IxviRia.Commands
 
                 // The curve and the points and vectors from this call are all needed to build the
                 // solid.
-                NurbsCurve crv = wireDef.GetWireCrvGeometry(out Point3d[] sourcePoints, out Vector3d[] sourceVectors);
+                NurbsCurve crv = wireDef.GetWireCrvGeometry(out Point3d[] footPoints, out Vector3d[] footDirs);
 
                 if (crv != null)
                 {
                     // A null solid skips only this wire.
-                    Brep brep = wireDef.GetWirePolysrfGeometry(sourcePoints, sourceVectors, crv);
+                    Brep brep = wireDef.GetWirePolysrfGeometry(footPoints, footDirs, crv);
 
                     if (brep != null)
                     {

@@ -109,23 +109,23 @@ namespace IxviRia.Commands {
         }
       }
 
-      var finalDict_ = new DalleMexJsonDict();
+      var finalDict = new DalleMexJsonDict();
       // The version travels with the JSON so readers can tell which format they got.
-      finalDict_["Version"] = PlugInData.CurrentVersion;
-      finalDict_["Layouts"] = layoutDict;
+      finalDict["Version"] = PlugInData.CurrentVersion;
+      finalDict["Layouts"] = layoutDict;
 
       // Last UpDirection saved in UpDirDataStore
       foreach (var kvp in Views.IxviRiaOptionsDialogPageControl.UpDirDataStore) {
         // The reverse lookup takes the first key whose value equals the current up direction; with
         // no match the key is left out.
         if (kvp.Value == DocumentData.DocData.Up) {
-          finalDict_["UpDirection"] = kvp.Key;
+          finalDict["UpDirection"] = kvp.Key;
           break;
         }
       }
 
       // Output is indented by 4 and replaces whatever text the clipboard held.
-      Clipboard.Instance.Text = finalDict_.ToJson(4);
+      Clipboard.Instance.Text = finalDict.ToJson(4);
       RhinoApp.WriteLine("Wire layouts have been written as Json to clipboard.");
 
       return Result.Success;

@@ -78,10 +78,10 @@ namespace IxviRia.Views {
 				FootRows[index].RotComboBox.SetVariesOrUniqeValue(Globals.varies);
 				FootRows[index].SPParsComboBox.DataStore = collectedSPPars[index];
 				FootRows[index].SPParsComboBox.SetVariesOrUniqeValue(Globals.varies);
-				var collectedRotRef_ = collectedRotRef[index].ToArray();
+				var rotRefs = collectedRotRef[index].ToArray();
 				// An empty set also falls through to Varies.
-				if (collectedRotRef_.Length == 1) // unique value
-					FootRows[index].RotRefDropDown.SelectedEnumValue = collectedRotRef_[0];
+				if (rotRefs.Length == 1) // unique value
+					FootRows[index].RotRefDropDown.SelectedEnumValue = rotRefs[0];
 				else  // varies
 					FootRows[index].RotRefDropDown.SelectedEnumValue = RotRef.Varies;
 			}

@@ -30,7 +30,7 @@ namespace IxviRia.Views
     CheckBox DrawWireCrvCheckBox { get; }
     CheckBox DrawWirePolysrfCheckBox { get; }
 
-    CheckBox KeepWirePointsOn { get; }
+    CheckBox KeepWirePointsOnCheckBox { get; }
 
     private RhinoDoc Doc;
 
@@ -39,7 +39,7 @@ namespace IxviRia.Views
       UpDirDropDown = new DropDown();
       DrawWireCrvCheckBox = new CheckBox() { Text = "Draw WireCrv objects", Checked = DocumentData.DocData.DrawWireCrv };
       DrawWirePolysrfCheckBox = new CheckBox() { Text = "Draw WirePolysrf objects", Checked = DocumentData.DocData.DrawWirePolysrf };
-      KeepWirePointsOn = new CheckBox() { Text = "Keep edit points of WireDef objects turned on", Checked = DocumentData.DocData.KeepWirePointsOn };
+      KeepWirePointsOnCheckBox = new CheckBox() { Text = "Keep edit points of WireDef objects turned on", Checked = DocumentData.DocData.KeepWirePointsOn };
 
 
 
@@ -67,7 +67,7 @@ namespace IxviRia.Views
       dynamicLayout.AddSeparateRow(new Label { Text = "Up direction:" }, UpDirDropDown);
       dynamicLayout.AddSeparateRow(new TableLayout {Spacing = ViewDefaults.Spacing, Rows = { DrawWireCrvCheckBox, DrawWirePolysrfCheckBox }});
 
-      dynamicLayout.AddSeparateRow(KeepWirePointsOn);
+      dynamicLayout.AddSeparateRow(KeepWirePointsOnCheckBox);
 
       dynamicLayout.Add(null);
 
@@ -81,7 +81,7 @@ namespace IxviRia.Views
       // Checked is nullable, so comparing with true turns null into false.
       DocDataDialog.DrawWireCrv = DrawWireCrvCheckBox.Checked == true;
       DocDataDialog.DrawWirePolysrf = DrawWirePolysrfCheckBox.Checked == true;
-      DocDataDialog.KeepWirePointsOn = KeepWirePointsOn.Checked == true;
+      DocDataDialog.KeepWirePointsOn = KeepWirePointsOnCheckBox.Checked == true;
 
       Apply();
 

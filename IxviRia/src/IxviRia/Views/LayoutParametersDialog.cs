@@ -112,8 +112,8 @@ namespace IxviRia.Views {
 			bool isChanged = false;
 			// isChanged turns true only if WireLayout raises PropertyChanged while the fields
 			// below are assigned. The captured local is read after the handler is removed.
-			System.ComponentModel.PropertyChangedEventHandler lambda = (send, ea) => { isChanged = true; };
-			WireLayout.PropertyChanged += lambda;
+			System.ComponentModel.PropertyChangedEventHandler markChanged = (send, ea) => { isChanged = true; };
+			WireLayout.PropertyChanged += markChanged;
 
 			// make a copy of LayoutPars in order to change the layout parameters by using PropertyChanged event only
 			var layoutPars = WireLayout.LayoutPars;
@@ -137,7 +137,7 @@ namespace IxviRia.Views {
 				layoutPars.Width = WidthTextBox.TryParseResult;
 			// Unsubscribe before the wires are updated, so events raised by the updates do not
 			// affect the flag or keep the handler attached.
-			WireLayout.PropertyChanged -= lambda;
+			WireLayout.PropertyChanged -= markChanged;
 
 			// if a parameter has changed, update the wires.
 			if (isChanged) {

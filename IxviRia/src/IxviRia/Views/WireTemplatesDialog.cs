@@ -238,20 +238,19 @@ namespace IxviRia.Views
             LoopRow.ShiftAComboBox.ValueSetter = (val) => SelectedTemplate.Loop.ShiftA = val;
             LoopRow.ShiftBComboBox.ValueSetter = (val) => SelectedTemplate.Loop.ShiftB = val;
 
-            // The name is inverted: true means the selected template is not Factory Defaults, so
-            // it may be edited, renamed and deleted.
-            bool templateIsDefault = SelectedTemplateName != DocumentData.FACTORY_DEFAULTS;
+            // Every template but Factory Defaults may be edited, renamed and deleted.
+            bool templateIsEditable = SelectedTemplateName != DocumentData.FACTORY_DEFAULTS;
             // On Factory Defaults the box can only be enabled while unchecked; once it is the
             // default it cannot be unchecked, so the document always has a default template.
-            UseTemplateCheckBox.Enabled = templateIsDefault || UseTemplateCheckBox.Checked == false;
-            RenameButton.Enabled = templateIsDefault;
-            DeleteButton.Enabled = templateIsDefault;
-            FootRowSourceBall.Enabled = templateIsDefault;
-            FootRowSourceWedge.Enabled = templateIsDefault;
-            FootRowStitch.Enabled = templateIsDefault;
-            FootRowDest.Enabled = templateIsDefault;
-            LoopRow.Enabled = templateIsDefault;
-            FromWireButton.Enabled = templateIsDefault;
+            UseTemplateCheckBox.Enabled = templateIsEditable || UseTemplateCheckBox.Checked == false;
+            RenameButton.Enabled = templateIsEditable;
+            DeleteButton.Enabled = templateIsEditable;
+            FootRowSourceBall.Enabled = templateIsEditable;
+            FootRowSourceWedge.Enabled = templateIsEditable;
+            FootRowStitch.Enabled = templateIsEditable;
+            FootRowDest.Enabled = templateIsEditable;
+            LoopRow.Enabled = templateIsEditable;
+            FromWireButton.Enabled = templateIsEditable;
         }
 
         private void OnUseTemplateCheckBoxLostFocus(object sender, EventArgs e)
