@@ -23,13 +23,12 @@ namespace BrataLix
 
             // The layer is looked up again by index so the caller gets the document's layer, not
             // the unsaved template.
-            layer = layers.FindIndex(index);
-            return layer;
+            return layers.FindIndex(index);
         }
 
         public static bool ChangeLayer(this Rhino.DocObjects.RhinoObject obj, ObjId layerId)
         {
-            var layer = obj.Document.Layers.FindId((Guid)layerId);
+            var layer = obj.Document.Layers.FindId(layerId);
             return ChangeLayer(obj, layer);
         }
 

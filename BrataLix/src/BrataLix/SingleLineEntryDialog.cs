@@ -60,12 +60,10 @@ namespace BrataLix
 
             Padding = 10;
             Result = DialogResult.Cancel;
-            var okButton = new Button { Text = "OK" };
-            DefaultButton = okButton;
+            DefaultButton = new Button { Text = "OK" };
             DefaultButton.Click += OnDefaultButton;
 
-            var cancelButton = new Button { Text = "Cancel" };
-            AbortButton = cancelButton;
+            AbortButton = new Button { Text = "Cancel" };
             AbortButton.Click += (sender, e) => Close(DialogResult.Cancel);
 
             _MessageLabel = new Label();

@@ -59,8 +59,7 @@ namespace LanmeBex
 
         protected void RaisePropertyChanged([CallerMemberName] string propertyName = "")
         {
-            var e = new PropertyChangedEventArgs(propertyName);
-            PropertyChanged?.Invoke(this, e);
+            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
         }
 
         /// <summary>

@@ -137,7 +137,7 @@ namespace IxviRia
         }
         static void OnAddOrUndelete(object? sender, RhinoObjectEventArgs e)
         {
-            RhinoDoc doc = (RhinoDoc)e.TheObject.Document;
+            RhinoDoc doc = e.TheObject.Document;
             if (doc.UndoActive || doc.RedoActive) // event gets raised before any undo/redo actions
                 return;
             WireDef.IsWireDef(e.TheObject, out WireDef.IsWireDefResult result);
@@ -188,7 +188,7 @@ namespace IxviRia
             {
                 foreach (Guid componentId in pair.Value)
                 {
-                    ObjId? componentObjId = (ObjId)componentId;
+                    ObjId? componentObjId = componentId;
                     if (componentObjId == null)
                         continue;
                     RhinoObject? componentRhObj = componentObjId.Object();
@@ -203,7 +203,7 @@ namespace IxviRia
 
             foreach (Guid id in ToUpdate)
             {
-                WireDef? wireDef = BrataLix.PlugInData.Load<WireDef>((ObjId)id, null);
+                WireDef? wireDef = BrataLix.PlugInData.Load<WireDef>(id, null);
                 wireDef?.UpdateWire();
             }
             ToUpdate.Clear();

@@ -56,7 +56,7 @@ namespace IxviRia
             // IsChanged is reset, and fields are written directly rather than through the
             // properties, so loading does not look like a user edit.
             IsChanged = false; // Otherwise first remove or assign property triger changes.
-            masterId = (ObjId)archive.GetGuid("MasterId");
+            masterId = archive.GetGuid("MasterId");
         }
     }
 

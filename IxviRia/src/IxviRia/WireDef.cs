@@ -71,7 +71,7 @@ namespace IxviRia
       if (id.Object() == null) return false;
       var archive = PlugInData.LoadArchive<WireDef>(id, null);
       if (archive is null) return false;
-      result.ArchId = (ObjId) archive.GetGuid("Id");
+      result.ArchId = archive.GetGuid("Id");
       if (!(id.Object() is CurveObject curveOb) || !curveOb.CurveGeometry.TryGetPolyline(out Polyline polyline))
         return false;
       List<Vector3d> bondVectors = archive.GetVector3dList("BondVectors");
@@ -114,7 +114,7 @@ namespace IxviRia
     internal static void WirePointsOn(RhinoDoc doc)
     { 
       foreach (var obj in doc.Objects.GetAllObjects())
-        if (IsWireDef((ObjId)obj.Id, out _))
+        if (IsWireDef(obj.Id, out _))
           obj.GripsOn = true;
     }
     #endregion
@@ -432,7 +432,7 @@ namespace IxviRia
                   case DiaDef.EqualArea:
                     // The radius is chosen so the polygon's area, n·r²·sin(π/n)·cos(π/n), equals
                     // the circle's area π·Dia²/4. For example, 4 sides and Dia 1 give r ≈ 0.627.
-                    radius = (double)Math.Sqrt(Dia * Dia / 4 * Math.PI / 
+                    radius = Math.Sqrt(Dia * Dia / 4 * Math.PI / 
                       (LayoutPars.NumSides * Math.Sin(Math.PI / LayoutPars.NumSides) * Math.Cos(Math.PI / LayoutPars.NumSides)));
                     break;
                   case DiaDef.Inner:
@@ -491,7 +491,7 @@ namespace IxviRia
         // A missing object means a new curve is added and registered with this wire as its master.
         if (wireCrvObj == null) // either singular command creation, error in other creation, or accidental deletion
         {
-          WireCrvId = (ObjId) Doc.Objects.AddCurve(curve);
+          WireCrvId = Doc.Objects.AddCurve(curve);
           WireCrvId.Object().ChangeLayer(wireLayout.WireCrvLayer);
           PlugInData.RegisterInstance(new WireCrv { Id = WireCrvId, MasterId = Id });
         }
@@ -525,11 +525,10 @@ namespace IxviRia
       var polysrf = GetWirePolysrfGeometry(footPoints, footDirs, curve);
       if (polysrf is null) return false;
 
-      RhinoObject wirePolyObj = null;
-      wirePolyObj = WirePolysrfId?.Object();
+      RhinoObject wirePolyObj = WirePolysrfId?.Object();
       if (wirePolyObj == null)
       {
-        WirePolysrfId = (ObjId) Doc.Objects.AddBrep(polysrf);
+        WirePolysrfId = Doc.Objects.AddBrep(polysrf);
         WirePolysrfId.Object().ChangeLayer(wireLayout.WirePolysrfLayer);
         PlugInData.RegisterInstance(new WirePolysrf { Id = WirePolysrfId, MasterId = Id });
       }
@@ -568,8 +567,8 @@ namespace IxviRia
       }
       else
       {
-        wireCrvId = (ObjId)archive.GetGuid("WireCrvId");
-        polysrfId = (ObjId)archive.GetGuid("PolysrfId");
+        wireCrvId = archive.GetGuid("WireCrvId");
+        polysrfId = archive.GetGuid("PolysrfId");
       }
       layoutPars = archive.GetArchivable<LayoutParameters>("LayoutPars");
       feet = archive.GetArchivables<Foot>("Feet");

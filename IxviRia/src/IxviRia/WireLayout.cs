@@ -215,14 +215,12 @@ namespace IxviRia
                 layer = doc.Layers.CurrentLayer;
 
             // Current layer is wireLayout layer
-            WireLayout wl;
-            wl = PlugInData.Load<WireLayout>(layer.Id, doc);
+            WireLayout wl = PlugInData.Load<WireLayout>(layer.Id, doc);
             if (wl != null)
                 return wl;
 
             #region Is current layer a WireCrvLayer or a WirePolysrfLayer?
-            AssociatedObject layerData;
-            layerData = PlugInData.Load<WireCrvLayerData>(layer.Id, doc);
+            AssociatedObject layerData = PlugInData.Load<WireCrvLayerData>(layer.Id, doc);
             if (layerData == null)
                 layerData = PlugInData.Load<WirePolysrfLayerData>(layer.Id, doc);
             if (layerData != null)
@@ -335,8 +333,8 @@ namespace IxviRia
             }
             else
             {
-                _wireCrvLayerId = (ObjId)archive.GetGuid("WireCrvLayerId");
-                _wirePolysrfLayerId = (ObjId)archive.GetGuid("WirePolysrfLayerId");
+                _wireCrvLayerId = archive.GetGuid("WireCrvLayerId");
+                _wirePolysrfLayerId = archive.GetGuid("WirePolysrfLayerId");
             }
 
             _layoutPars =  archive.GetArchivable<LayoutParameters>("LayoutPars");

@@ -163,8 +163,7 @@ namespace BrataLix.LanmeBex
         }
         IEnumerator IEnumerable.GetEnumerator()
         {
-            // The enumerator is boxed here, so it is not the struct enumerator used directly.
-            return (IEnumerator<KeyValuePair<string, DalleMexJson>>)Dict.GetEnumerator();
+            return Dict.GetEnumerator();
         }
     }
 }

@@ -189,7 +189,7 @@ namespace BrataLix.LanmeBex
 
         IEnumerator IEnumerable.GetEnumerator()
         {
-            return (IEnumerator<DalleMexJson>)Items.GetEnumerator();
+            return Items.GetEnumerator();
         }
     }
 }

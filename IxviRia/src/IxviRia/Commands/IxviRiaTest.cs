@@ -143,15 +143,15 @@ namespace IxviRia.Commands
         {
             DalleMexJsonList list = new DalleMexJsonList();
             list.Add(new DalleMexJsonDouble(3.14));
-            list.Add((DalleMexJson)3d);
+            list.Add(3d);
             list.Add(null);
-            list.Add((DalleMexJson)true);
-            list.Add((DalleMexJson)"asdf");
+            list.Add(true);
+            list.Add("asdf");
 
             DalleMexJsonDict dict = new DalleMexJsonDict();
-            dict.Add("a double", (DalleMexJson)7.99);
-            dict.Add("a null value", (DalleMexJson)null);
-            dict.Add("a string", (DalleMexJson)"hello json");
+            dict.Add("a double", 7.99);
+            dict.Add("a null value", null);
+            dict.Add("a string", "hello json");
 
             RhinoApp.WriteLine(list.ToJson(4));
         }
@@ -161,10 +161,10 @@ namespace IxviRia.Commands
         /// </summary>
         public static void ListToJson()
         {
-            DalleMexJsonList list = new DalleMexJsonList() { (DalleMexJson)3.14, (DalleMexJson)"asdf", null };
+            DalleMexJsonList list = new DalleMexJsonList() { 3.14, "asdf", null };
             RhinoApp.WriteLine(list.ToJson(4));
 
-            list.Add((DalleMexJson)"A very long string forces the list to be printed on multiple lines.");
+            list.Add("A very long string forces the list to be printed on multiple lines.");
             RhinoApp.WriteLine(list.ToJson(4));
         }
 
@@ -173,7 +173,7 @@ namespace IxviRia.Commands
         /// </summary>
         public static void DictToJsonTestPrettyLength()
         {
-            DalleMexJsonDict dict = new DalleMexJsonDict() { { "pi", (DalleMexJson)3.14 }, { "name", (DalleMexJson)"Wolfgang" } };
+            DalleMexJsonDict dict = new DalleMexJsonDict() { { "pi", 3.14 }, { "name", "Wolfgang" } };
             // Negative indents are tried to see how they format.
             RhinoApp.WriteLine(dict.ToJson(-2));
 
@@ -190,13 +190,13 @@ namespace IxviRia.Commands
         /// </summary>
         public static void PrettyPrintNestedDictAndList()
         {
-            DalleMexJsonDict dict = new DalleMexJsonDict() { { "pi", (DalleMexJson)3.14 }, { "name", (DalleMexJson)"Wolfgang Amadeus Mozart" } };
+            DalleMexJsonDict dict = new DalleMexJsonDict() { { "pi", 3.14 }, { "name", "Wolfgang Amadeus Mozart" } };
 
             DalleMexJsonList list = new DalleMexJsonList();
-            list.Add((DalleMexJson)3.14);
-            list.Add((DalleMexJson)"asdf");
+            list.Add(3.14);
+            list.Add("asdf");
             list.Add(null);
-            dict.Add("List", (DalleMexJson)list);
+            dict.Add("List", list);
 
             // Indents of -2, -1 and 4 show how the formats differ for a nested value.
             RhinoApp.WriteLine(dict.ToJson(-2));
@@ -204,11 +204,11 @@ namespace IxviRia.Commands
             RhinoApp.WriteLine(dict.ToJson(4));
 
             // Makes the inner list longer so it has to print on several lines.
-            list.Add((DalleMexJson)3.14);
-            list.Add((DalleMexJson)"asdf");
+            list.Add(3.14);
+            list.Add("asdf");
             list.Add(null);
-            list.Add((DalleMexJson)3.14);
-            list.Add((DalleMexJson)"asdf");
+            list.Add(3.14);
+            list.Add("asdf");
             list.Add(null);
             RhinoApp.WriteLine(dict.ToJson(4));
         }

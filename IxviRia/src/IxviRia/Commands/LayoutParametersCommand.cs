@@ -53,8 +53,7 @@ namespace IxviRia.Commands
             WireLayout layout = WireLayout.CurrentLayoutAsk(doc, false);
             if (layout == null) return Result.Cancel;
 
-            Views.LayoutParametersDialog dg = new Views.LayoutParametersDialog(layout);
-            dg.ShowModal(Rhino.UI.RhinoEtoApp.MainWindow);
+            new Views.LayoutParametersDialog(layout).ShowModal(Rhino.UI.RhinoEtoApp.MainWindow);
 
             return Result.Success;
         }

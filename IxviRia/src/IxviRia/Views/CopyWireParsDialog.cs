@@ -84,7 +84,7 @@ namespace IxviRia.Views
                 }
             };
 
-            TableLayout tableLayout = new TableLayout()
+            Content = new TableLayout()
             {
                 Spacing = ViewDefaults.SectionSpacing,
                 Rows =
@@ -94,8 +94,6 @@ namespace IxviRia.Views
                     buttonRow
                 }
             };
-
-            Content = tableLayout;
         }
     }
 }

@@ -112,7 +112,7 @@ namespace IxviRia.Views
         }
         else
         {
-          loopRow.HeightRefDropDown.SelectedEnumValue = HeightRef.Varies; ;
+          loopRow.HeightRefDropDown.SelectedEnumValue = HeightRef.Varies;
         }
 
         loopRow.SPParsComboBox.DataStore = loopSPPars[i];
@@ -196,18 +196,15 @@ namespace IxviRia.Views
         wireDef.IsChanged = false;
 
         // for every loop in a wire not void values have to written into the loop
-        var loopRows = LoopRows;
-
-        var wireDefLoops = wireDef.Loops;
-        // Only the wire's own loops are visited. loopRows has maxLoops entries, which is at least
+        // Only the wire's own loops are visited. LoopRows has maxLoops entries, which is at least
         // this count, so indexing is in range.
         int wireDefLoopsCount = wireDef.Loops.Count;
 
         // go through and check
         for (int i = 0; i < wireDefLoopsCount; i++)
         {
-          var loop = wireDefLoops[i];
-          var loopRow = loopRows[i];
+          var loop = wireDef.Loops[i];
+          var loopRow = LoopRows[i];
           // A field that does not parse (such as "varies" or empty text) leaves that parameter of
           // the loop untouched, so mixed values survive an apply.
           if (loopRow.HeightComboBox.TryParseSuccess) loop.Height = loopRow.HeightComboBox.TryParseResult;

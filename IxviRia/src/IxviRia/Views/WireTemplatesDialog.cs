@@ -98,7 +98,7 @@ namespace IxviRia.Views
 
             foreach (RhinoObject rhObj in doc.Objects.GetAllObjects())
             {
-                WireDef wireDef = PlugInData.Load<WireDef>((ObjId)rhObj, null);
+                WireDef wireDef = PlugInData.Load<WireDef>(rhObj, null);
                 if (wireDef != null)
                 {
                     for (int i = 0; i < wireDef.Feet.Count; i++)
@@ -409,7 +409,7 @@ namespace IxviRia.Views
             {
                 // Load is given a null default, so an object without a WireDef adds null to the
                 // list; the geometry filter is what keeps such objects out.
-                var wireDef = PlugInData.Load<WireDef>((ObjId)objRef, null);
+                var wireDef = PlugInData.Load<WireDef>(objRef, null);
                 WireDefs.Add(wireDef);
             }
         }
@@ -428,7 +428,7 @@ namespace IxviRia.Views
             if (rc != Result.Success)
                 return;
 
-            var wireDef = PlugInData.Load<WireDef>((ObjId)objRef, null);
+            var wireDef = PlugInData.Load<WireDef>(objRef, null);
             WireDefs.Add(wireDef);
         }
 
