@@ -103,15 +103,15 @@ namespace IxviRia.Views
                 {
                     for (int i = 0; i < wireDef.Feet.Count; i++)
                     {
-                        int footType;
+                        int footSlot;
                         // The first foot takes its slot from the bond type, which relies on
                         // BondType casting to 0 for ball and 1 for wedge; the last foot is dest
                         // and any in between is stitch.
-                        if (i == 0) footType = (int)wireDef.LayoutPars.BondType;
-                        else if (i == wireDef.Feet.Count - 1) footType = 3;
-                        else footType = 2;
-                        Rots[footType].Add(wireDef.Feet[i].Rot.ToString());
-                        SPParsStr[footType].Add(wireDef.Feet[i].SPParsStr);
+                        if (i == 0) footSlot = (int)wireDef.LayoutPars.BondType;
+                        else if (i == wireDef.Feet.Count - 1) footSlot = 3;
+                        else footSlot = 2;
+                        Rots[footSlot].Add(wireDef.Feet[i].Rot.ToString());
+                        SPParsStr[footSlot].Add(wireDef.Feet[i].SPParsStr);
                     }
                     // A wire with n feet has n-1 loops; a WireDef with fewer loops than that would
                     // throw here.
